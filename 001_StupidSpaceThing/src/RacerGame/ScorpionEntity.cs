@@ -1,0 +1,31 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using StupidSpaceThing;
+using FarseerGames.FarseerPhysics.Dynamics;
+
+namespace RacerGame
+{
+    /// <summary>
+    /// Flying unit with armor 6, raised by Map.MaxHeightOffset and given a bouncy circle collider.
+    /// </summary>
+    class ScorpionEntity : FlyingEntity
+    {
+        static Model _model;
+        public static void InitModel(Model model)
+        {
+            _model = model;
+        }
+
+        public ScorpionEntity(Vector3 position)
+            : base(_model, position + Map.MaxHeightOffset, Quaternion.Identity, 0.001f)
+        {
+            float radius = 2f;
+            armor = 6f;
+
+            colObject = new ColCircle(this, 1f, radius);
+            colObject.Geom.RestitutionCoefficient = 0.7f;
+            colObject.Geom.FrictionCoefficient = 0.2f;
+            colObject.Body.LinearDragCoefficient = 2f;
+        }
+    }
+}

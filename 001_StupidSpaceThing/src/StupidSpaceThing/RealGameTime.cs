@@ -1,0 +1,19 @@
+using System;
+
+namespace StupidSpaceThing
+{
+    /// <summary>
+    /// Timing passed to updates. TotalRealGameTime is what guide start times and durations are
+    /// measured against.
+    /// </summary>
+    public class RealGameTime
+    {
+        public TimeSpan ElapsedRealTime;
+        public TimeSpan ElapsedGameTime;
+        public TimeSpan TotalRealGameTime;
+
+        public RealGameTime()
+        {
+        }
+    }
+}
