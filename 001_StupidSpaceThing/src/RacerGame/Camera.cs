@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using StupidSpaceThing;
-using StupidSpaceThing.Collision;
 using System.Collections.Generic;
 
 namespace RacerGame

@@ -168,7 +168,7 @@ namespace RacerGame
 				structures.AddLast(factionEntity as Structure);
 				// Only fully scaled structures occupy map cells; Remove frees cells regardless.
 				if(factionEntity.Built)
-					RacerGame.CurMap.Occupy(factionEntity);
+					RacerGame.CurMap.Occupy(factionEntity, false);
 			}
 			else if (factionEntity is Unit)
 				units.AddLast(factionEntity as Unit);

@@ -143,7 +143,7 @@ namespace RacerGame {
     }
 
     public void Stop() {
-      thread.Abort();
+      thread = null;
     }
 
     /// <summary>
@@ -191,7 +191,7 @@ namespace RacerGame {
     /// </summary>
     void bombProcess() {
       thread.SetProcessorAffinity(new int[] { 3 });
-      while (true) {
+      while (thread == Thread.CurrentThread) {
         Queue<BombPayload> queue = null;
         lock (bombQueue) {
           queue = bombQueue;

@@ -86,7 +86,7 @@ namespace RacerGame
         {
             // Vibration grows with damage and shrinks with armor; for example, 100 damage on armor
             // 20 adds 0.5.
-            MenuSystem.TopMenu.Vibration[(int)PlayerIndex] += damage / Armor / 10;
+            StupidSpaceThing.MenuSystem.TopMenu.Vibration[(int)PlayerIndex] += damage / Armor / 10;
             base.ApplyDamage(damage, attacker);
         }
 

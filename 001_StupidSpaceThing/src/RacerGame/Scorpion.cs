@@ -46,7 +46,7 @@ namespace RacerGame
                     // If Target sits exactly on this unit, the normalized vector is NaN.
                     Vector2 newForce = Vector2.Normalize(Target.Position2D - Position2D) * 20;
 
-                    ApplyForce(newForce);
+                    ApplyForce(newForce, false);
                     Entity.ColObject.UpdateEntityPosition();
                     Entity.RotateTowards(Position + new Vector3(lastForce.X, 0, lastForce.Y));
                 }

@@ -22,13 +22,15 @@ namespace StupidSpaceThing
             get { return bulletPool.Count; }
         }
         /// <summary>
-        /// Aborts the hit-test thread. Fire, Remove and HitTest do nothing while no thread exists.
+        /// Ends the hit-test thread and waits for it. Fire, Remove and HitTest do nothing while no
+        /// thread exists.
         /// </summary>
         public static void Stop()
         {
-            if (thread != null)
-                thread.Abort();
+            Thread old = thread;
             thread = null;
+            if (old != null)
+                old.Join();
         }
         public static void Init(GraphicsDevice _device)
         {
@@ -41,8 +43,7 @@ namespace StupidSpaceThing
                 bulletPool = new Stack<Bullet>();
                 expandPool(1000);
             }
-            if (thread != null)
-                thread.Abort();
+            Stop();
             thread = new Thread(new ThreadStart(hitTest));
             thread.Start();
         }
@@ -199,9 +200,10 @@ namespace StupidSpaceThing
         {
             // Processor affinity is only available on the Xbox 360 build of XNA.
             thread.SetProcessorAffinity(new int[] { 4 });
-            while (true)
+            Thread me = Thread.CurrentThread;
+            while (thread == me)
             {
-                lock (thread)
+                lock (me)
                 {
                     foreach (Bullet bullet in bulletsHitTest)
                     {

@@ -13,7 +13,7 @@ namespace StupidSpaceThing
         /// <summary>
         /// The base duration is 0, so this guide ends itself once its own time runs out.
         /// </summary>
-        public CounterGuide(double time, string text, SpriteFont font, Guide.GuideCallback callback)
+        public CounterGuide(double time, string text, SpriteFont font, GuideCallback callback)
             : base(0, callback)
         {
             this.time = time;

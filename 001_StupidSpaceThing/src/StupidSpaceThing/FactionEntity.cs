@@ -18,7 +18,7 @@ namespace StupidSpaceThing
 		} 
 		protected float massModifier = 1;
 
-		public RacerGame.Faction Faction;
+		public Faction Faction;
 		protected Entity entity;
 		public FactionEntity Target;
 		public Entity Entity

@@ -219,7 +219,8 @@ namespace StupidSpaceThing
                     TextAlign.Both,
                     2f,
                     Color.White,
-                    2500));
+                    2500,
+                    null));
                     GuideSystem.Enqueue(new PauseGuide(500));
                     GuideSystem.Enqueue(new TextGuide(
                     "Hold left shoulder button to see your mission",
@@ -234,7 +235,8 @@ namespace StupidSpaceThing
                     TextAlign.Both,
                     2f,
                     Color.White,
-                    2500));
+                    2500,
+                    null));
                     GuideSystem.Enqueue(new PauseGuide(500));
                     GuideSystem.Enqueue(new TextGuide(
                     "Hold left shoulder button to see your mission",
@@ -260,7 +262,8 @@ namespace StupidSpaceThing
                     TextAlign.Both,
                     2f,
                     Color.White,
-                    2500));
+                    2500,
+                    null));
                     GuideSystem.Enqueue(new PauseGuide(500));
                     GuideSystem.Enqueue(new TextGuide(
                     "Hold left shoulder button to see your mission",
@@ -718,7 +721,6 @@ namespace StupidSpaceThing
             frameCounter++;
 
             // Drop bombs and move visual effects
-            List<BombCrater> pool = CurMap.BombPool;
             // Bombing must run Start, Process and End in this order every drawn frame.
             CurMap.StartBombing();
             CurMap.BombProcess();

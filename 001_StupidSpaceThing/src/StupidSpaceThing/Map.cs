@@ -169,7 +169,7 @@ namespace StupidSpaceThing
 					cells[x, z].Neighbors = neighbors.ToArray();
 				}
 
-			// The flow thread loops forever and is only ended by Stop, so Stop must be called
+			// The flow thread loops until Stop clears the thread field, so Stop must be called
 			// before shutdown or the process stays alive.
 			thread = new Thread(flowProcess);
 			thread.Start();
@@ -184,9 +184,8 @@ namespace StupidSpaceThing
 		}
 		public void Stop()
 		{
-			// Abort can hit the thread in the middle of a Cell.Flow, leaving a cell part-way
-			// through its update.
-			thread.Abort();
+			// The flow thread ends after its current pass over the cells.
+			thread = null;
 		}
 		public void StartBombing()
 		{
@@ -317,7 +316,7 @@ namespace StupidSpaceThing
 			// XNA.
 			thread.SetProcessorAffinity(new int[] { 3 });
 
-			while (true)
+			while (thread == Thread.CurrentThread)
 			{
 				// Runs without a lock while the main thread writes Direction in Flow and reads
 				// Vertices in Draw.

@@ -146,7 +146,7 @@ namespace StupidSpaceThing
             {
                 string line = getDeathLine();
                 SpriteFont font = Game1.SpriteFont;
-                TextAlign align = TextAlign.Middle;
+                TextAlign align = TextAlign.Both;
                 float scale = 1f;
                 Color color = Color.White;
                 double visibilityTime = 4000;

@@ -1,5 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using RacerGame;
 
 namespace StupidSpaceThing
@@ -75,7 +76,7 @@ namespace StupidSpaceThing
                 GuideSystem.ShowPriority(new TextGuide(
                         "You have to get the file before its faction is eliminated!",
                         Game1.SpriteFont,
-                        TextAlign.Center,
+                        TextAlign.Both,
                         1,
                         Color.White,
                         3000d,

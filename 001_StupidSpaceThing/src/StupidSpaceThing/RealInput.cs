@@ -11,15 +11,6 @@ using Microsoft.Xna.Framework.Input;
 
 namespace StupidSpaceThing
 {
-    delegate void KeyHandler(Keys key, Action action, RealGameTime gameTime);
-    delegate void ButtonHandler(Buttons button, Action action, PlayerIndex player, RealGameTime gameTime);
-    enum Action
-    {
-        Up,
-        Down,
-        Click
-    }
-
     static class RealInput
     {
         /// <summary>
@@ -31,7 +22,7 @@ namespace StupidSpaceThing
 
         static List<ButtonListener> buttonListeners = new List<ButtonListener>();
         static Queue<ButtonListener> buttonListenerQueue = new Queue<ButtonListener>();
-        static PlayerIndex[] gamePadIndices = { PlayerIndex.One, PlayerIndex.Two, PlayerIndex.Three, PlayerIndex.Four };
+        public static PlayerIndex[] GamePadIndices = { PlayerIndex.One, PlayerIndex.Two, PlayerIndex.Three, PlayerIndex.Four };
 
         /// <summary>
         /// Turns raw keyboard state into edge events: nothing fires while the key stays in the same
@@ -118,7 +109,7 @@ namespace StupidSpaceThing
 
             
 
-            foreach (var i in gamePadIndices)
+            foreach (var i in GamePadIndices)
             {
                 GamePadState buttonState = GamePad.GetState(PlayerIndex.One);
                 if(buttonState.IsConnected)

@@ -46,7 +46,7 @@ namespace StupidSpaceThing
         {
             // Processor affinity is only available on the Xbox 360 build of XNA.
             thread.SetProcessorAffinity(new int[] { 5 });
-            while (true)
+            while (thread == Thread.CurrentThread)
             {
                 if (audioEngine != null && PlaySound)
                 {
@@ -79,9 +79,11 @@ namespace StupidSpaceThing
         }
         public static void UnloadContent()
         {
-            // The thread is aborted before the engine is disposed so the loop never touches
-            // disposed audio objects.
-            thread.Abort();
+            // The thread is ended and waited for before the engine is disposed so the loop never
+            // touches disposed audio objects.
+            Thread old = thread;
+            thread = null;
+            old.Join();
             audioEngine.Dispose();
             audioEngine = null;
             SoundBank.Dispose();

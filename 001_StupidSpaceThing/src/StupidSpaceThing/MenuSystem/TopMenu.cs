@@ -127,6 +127,7 @@ namespace StupidSpaceThing.MenuSystem
         }
         protected override void UnloadContent()
         {
+            StopGame();
             Bullets.Stop();
             SoundSystem.UnloadContent();
             base.UnloadContent();
@@ -134,7 +135,7 @@ namespace StupidSpaceThing.MenuSystem
 
         void globalHandler(Buttons button, Action action, PlayerIndex index, RealGameTime gameTime)
         {
-            if (action == Action.Pressed)
+            if (action == Action.Click)
             {
                 switch (button)
                 {
@@ -164,7 +165,7 @@ namespace StupidSpaceThing.MenuSystem
         {
             if (!runGame)
             {
-                if (action == Action.Pressed)
+                if (action == Action.Click)
                 {
                     switch (button)
                     {
