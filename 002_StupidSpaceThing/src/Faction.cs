@@ -16,12 +16,11 @@ namespace StupidSpaceThing
 
         public static void Clear()
         {
-            // Rebuilds the registry with only the unaffiliated faction, which the parameterless
-            // constructor also adds to the list, so call this before constructing the coloured
+            // Rebuilds the registry with only the unaffiliated faction, which its parameterless
+            // constructor adds to the list, so call this before constructing the coloured
             // factions.
             Factions = new List<Faction>();
             None = new None();
-            Factions.Add(None);
         }
 
         public Hive Hive { get { return hive; } }

@@ -155,7 +155,7 @@ namespace StupidSpaceThing
                 }
             }
 
-            // The worker loops forever, and Stop must be called to end it.
+            // The worker loops until Stop clears the thread field.
             thread = new Thread(new ThreadStart(bombProcess));
             thread.Start();
         }
@@ -173,9 +173,8 @@ namespace StupidSpaceThing
 
         public void Stop()
         {
-            // Thread.Abort ends the worker wherever it is, possibly partway through reshaping
-            // cells.
-            thread.Abort();
+            // The worker ends after its current batch of bombs.
+            thread = null;
         }
 
         public void Bomb(Vector2 position2D, float force)
@@ -194,7 +193,7 @@ namespace StupidSpaceThing
 
         private void bombProcess()
         {
-            while (true)
+            while (thread == Thread.CurrentThread)
             {
                 // The pending queue is swapped for a fresh one under the lock so that game-thread
                 // Bomb calls never wait while the terrain is being reshaped.

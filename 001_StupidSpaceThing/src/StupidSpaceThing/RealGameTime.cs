@@ -1,4 +1,5 @@
 using System;
+using Microsoft.Xna.Framework;
 
 namespace StupidSpaceThing
 {
@@ -14,6 +15,12 @@ namespace StupidSpaceThing
 
         public RealGameTime()
         {
+        }
+
+        public static implicit operator RealGameTime(GameTime gameTime)
+        {
+            return new RealGameTime { ElapsedRealTime = gameTime.ElapsedRealTime,
+                ElapsedGameTime = gameTime.ElapsedGameTime, TotalRealGameTime = gameTime.TotalGameTime };
         }
     }
 }
