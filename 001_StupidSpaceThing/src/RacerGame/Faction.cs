@@ -235,6 +235,8 @@ namespace RacerGame
 						dataTrain.Entity.Die();
 					continue;
 				}
+				if (faction != None)
+					faction.think();
 
 			}
 		}
