@@ -165,8 +165,8 @@ namespace RacerGame
             Player player;
             Dictionary<PlayerIndex, Player> newPlayers = new Dictionary<PlayerIndex, Player>();
             // Players are spaced 10 units apart and centred on the map's middle column; with 3
-            // pads, sep is 20 and x is 10, so the offsets from centre are +10, -10, -30.
-            float sep = 10 * (padsConnected - 1);
+            // pads, sep is 10 and x is 10, so the offsets from centre are +10, 0, -10.
+            float sep = 10;
             float x = (float)10 * (padsConnected - 1) / (float)2;
             foreach (PlayerIndex pi in RealInput.GamePadIndices)
             {
