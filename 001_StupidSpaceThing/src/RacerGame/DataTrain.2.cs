@@ -30,7 +30,7 @@ namespace RacerGame
         public override void Update(RealGameTime gameTime)
         {
             // It only moves once it has grown to full size.
-            if (Entity.ScaleFactor == 1)
+            if (Entity.ScaleFactor == 1 && destination != null)
             {
                 float distance = Vector2.Distance(destination.Position2D, Position2D);
                 if (destination is Hive)
