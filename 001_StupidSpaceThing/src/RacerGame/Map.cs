@@ -155,7 +155,7 @@ namespace RacerGame {
 
     public void Bomb(Vector2 position2D, float force, float limit) {
       lock (bombQueue) {
-        bombQueue.Enqueue(new BombPayload(position2D, force, limit));
+        bombQueue.Enqueue(new BombPayload(position2D - new Vector2(0, zOffset), force, limit));
       }
     }
 
