@@ -258,7 +258,7 @@ namespace RacerGame
 
         private void commands(Buttons button, Action action, PlayerIndex index, StupidSpaceThing.RealGameTime gameTime)
         {
-            if (action == Action.Down)
+            if (action == Action.Down && Players.ContainsKey(index))
             {
                 switch (button)
                 {
