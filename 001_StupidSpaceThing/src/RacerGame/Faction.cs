@@ -80,7 +80,6 @@ namespace RacerGame
 		{
 			Factions = new List<Faction>();
 			None = new None();
-			Factions.Add(None);
 		}
 		
 		protected Faction(FactionColor color, Vector3 hivePosition)
