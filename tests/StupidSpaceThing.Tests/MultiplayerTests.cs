@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Xunit;
+
+namespace StupidSpaceThing.Tests
+{
+    using Racer = RacerGame.RacerGame;
+    using Faction = RacerGame.Faction;
+    using FactionColor = RacerGame.FactionColor;
+    using TopMenu = StupidSpaceThing.MenuSystem.TopMenu;
+
+    /// <summary>The menu's "multiplayer" racer, played from Program.Main with scripts.</summary>
+    public class MultiplayerTests
+    {
+        // Focus down to "multiplayer" and select it; the race starts as A is released.
+        const string Multi = "DPadDown\n\nA\n\n";
+        const string TwoPads = "2:LeftStick=0,0\n" + Multi;
+
+        static RacerGame.Player Craft(int pad) => Racer.Players[(PlayerIndex)(pad - 1)];
+
+        static IEnumerable<RacerGame.Map.Cell> Cells(RacerGame.Map map) =>
+            from x in Enumerable.Range(0, map.Width)
+            from z in Enumerable.Range(0, map.Height)
+            select map.GetCell(new Vector3(x * map.CellSize, 0, z * map.CellSize));
+
+        [Fact]
+        public void ConnectedPadsGetCraftsInJoinOrderSpacedAcrossTheTrack()
+        {
+            // Pads Three and Four join on the menu, Two never: join order, not pad number, gives colours.
+            Play.Run("3:LeftStick=0,0 4:LeftStick=0,0\n" + Multi + "5\n");
+            Assert.Equal(new[] { PlayerIndex.One, PlayerIndex.Three, PlayerIndex.Four }, Racer.Players.Keys);
+            Assert.Equal(new[] { FactionColor.Green, FactionColor.Red, FactionColor.Blue }, Racer.Players.Values.Select(p => p.Faction.FactionColor));
+            Assert.Equal(new[] { 40f, 30f, 20f }, Racer.Players.Values.Select(p => p.Position.X));
+        }
+
+        [Fact]
+        public void LeftStickSteersEachCraftAllArePushedOnAndRightStickFires()
+        {
+            // At speed, pad One fires to its right at pad Two; then the two steer apart.
+            Play.Run(TwoPads + "60\n20 RightStick=1,0\n20 LeftStick=-1,0 2:LeftStick=1,0\n");
+            Assert.True(Craft(1).Position.X > 36);
+            Assert.True(Craft(2).Position.X < 24);
+            Assert.True(Craft(2).Entity.Life < 100);
+            Assert.All(Racer.Players.Values, p => Assert.True(p.Position.Z > 100));
+        }
+
+        [Fact]
+        public void FaceButtonChangesColourAfterASecondThenOwnColourBulletsOnlyPush()
+        {
+            Play.Run(TwoPads + "B\n50\n");
+            Assert.Equal(FactionColor.None, Craft(1).Faction.FactionColor);
+            Play.Run(TwoPads + "B\n62\n30 RightStick=1,0\n");
+            Assert.Same(Faction.Red, Craft(1).Faction);
+            Assert.Equal(100, Craft(2).Entity.Life);
+            Assert.True(Craft(2).Position.X < 24);
+        }
+
+        [Fact]
+        public void NoColourChangeToADefeatedFaction()
+        {
+            Play.Run(Multi + "5\n");
+            Faction.Red.Defeat();
+            Craft(1).ChangeFaction(Faction.Red, new RealGameTime());
+            Assert.Same(Faction.Green, Craft(1).Faction);
+        }
+
+        // With this seed a blue mine is laid on the fourth map; the slowed green craft steers over it.
+        const string OverTheMine = "800 LeftStick=0,-1\n25 LeftStick=-1,-1 LeftTrigger=1\n300 LeftStick=0,-0.9\n";
+
+        [Fact]
+        public void LeftTriggerBombsAndMinesLaidAheadExplodeOnCraftsOfOtherColours()
+        {
+            Racer.Random = new Random(1);
+            Play.Run(Multi + OverTheMine);
+            Assert.True(Craft(1).Entity.Life < 90);
+            // Only a mine's blast digs below ground level; the crater is on the map now under the craft.
+            Assert.Contains(Cells(Racer.CurMap), c => c.Direction < -1);
+        }
+
+        [Fact]
+        public void MineSparesACraftOfItsOwnColour()
+        {
+            Racer.Random = new Random(1);
+            Play.Run(Multi + "800 LeftStick=0,-1\nX LeftStick=0,-1\n25 LeftStick=-1,-1\n300 LeftStick=0,-0.9\n");
+            Assert.Equal(FactionColor.Blue, Craft(1).Faction.FactionColor);
+            Assert.Equal(100f, Craft(1).Entity.Life);
+            Assert.DoesNotContain(Cells(Racer.CurMap), c => c.Direction < -1);
+        }
+
+        [Fact]
+        public void CraftBehindTheCameraDiesOthersScoreAndANewRoundStarts()
+        {
+            // Pad Two brakes until it falls behind the camera.
+            string printed = Play.Run(TwoPads + "150 2:LeftStick=0,-1\n60\n");
+            Assert.Contains("1:0", printed.Split('\n'));
+            Assert.Equal(new[] { 1, 0 }, Racer.Players.Values.Select(p => p.Score));
+            Assert.All(Racer.Players.Values, p => Assert.False(p.Dead));
+            Assert.True(Craft(1).Position.Z < 150);
+        }
+
+        [Fact]
+        public void OnePadRoundGoesOnWhileItsCraftLivesAsTheMapsSwap()
+        {
+            Play.Run(Multi + "600\n");
+            Assert.True(Craft(1).Position.Z > 750);
+            Assert.Equal(630, Racer.CurMap.ZOffset);
+            Assert.Equal(840, Racer.NextMap.ZOffset);
+        }
+
+        [Fact]
+        public void PadJoiningMidRoundPlaysFromTheNextRound()
+        {
+            // Pad Three's presses before it has a craft are ignored; pad Two's fall ends the round.
+            Play.Run(TwoPads + "10\n3:A\n\n3:LeftTrigger=1\n150 2:LeftStick=0,-1\n60\n");
+            Assert.Equal(new[] { PlayerIndex.One, PlayerIndex.Two, PlayerIndex.Three }, Racer.Players.Keys);
+            Assert.Equal(FactionColor.Blue, Craft(3).Faction.FactionColor);
+        }
+
+        [Fact]
+        public void DamageRumblesStartPausesAndBackLeavesForTheMenu()
+        {
+            // Paused for 300 frames between the two presses of Start, then 30 frames on.
+            Play.Run(Multi + "Start\n\n300\nStart\n\n30\n");
+            Assert.InRange(Craft(1).Position.Z, 10, 40);
+            Array.Clear(TopMenu.Vibration);
+            string printed = Play.Run(TwoPads + "60\n20 RightStick=1,0\nBack\n\nA\n\n5\n");
+            Assert.True(TopMenu.Vibration[1] > 0);
+            Assert.Equal(0, TopMenu.Vibration[0]);
+            Assert.Equal(2, printed.Split('\n').Count(l => l.StartsWith("Made by")));
+            // The second game's crafts are new, at the start; unloading it leaves only None listed.
+            Assert.True(Craft(2).Position.Z < 10 && Craft(2).Entity.Life == 100);
+            Assert.Single(Faction.Factions);
+        }
+
+        [Fact]
+        public void AiHivesBesideTheTrackBuild()
+        {
+            Play.Run(Multi + "300\n");
+            foreach (Faction f in new[] { Faction.Green, Faction.Red, Faction.Blue, Faction.Yellow })
+            {
+                Assert.True(f.Hive.Position.X < 0 || f.Hive.Position.X > Racer.CurMap.Width * Racer.CurMap.CellSize);
+                Assert.True(f.Credits < 10000);
+                Assert.Contains(f.DataTrains, t => t.Built);
+            }
+        }
+    }
+}
