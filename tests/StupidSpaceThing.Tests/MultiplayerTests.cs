@@ -47,6 +47,14 @@ namespace StupidSpaceThing.Tests
         }
 
         [Fact]
+        public void ForwardStickSpeedsOnlyCraftsBehindTheLeader()
+        {
+            // Pad Two brakes and falls behind; then both push forward and pad Two catches up.
+            Play.Run(TwoPads + "40 2:LeftStick=0,-1\n90 LeftStick=0,1 2:LeftStick=0,1\n");
+            Assert.InRange(Craft(1).Position.Z - Craft(2).Position.Z, -5, 5);
+        }
+
+        [Fact]
         public void FaceButtonChangesColourAfterASecondThenOwnColourBulletsOnlyPush()
         {
             Play.Run(TwoPads + "B\n50\n");
@@ -92,12 +100,23 @@ namespace StupidSpaceThing.Tests
         [Fact]
         public void CraftBehindTheCameraDiesOthersScoreAndANewRoundStarts()
         {
-            // Pad Two brakes until it falls behind the camera.
+            // Pad Two brakes until it falls behind the camera. Scores of an earlier game would carry over.
+            Racer.Players.Clear();
             string printed = Play.Run(TwoPads + "150 2:LeftStick=0,-1\n60\n");
             Assert.Contains("1:0", printed.Split('\n'));
             Assert.Equal(new[] { 1, 0 }, Racer.Players.Values.Select(p => p.Score));
             Assert.All(Racer.Players.Values, p => Assert.False(p.Dead));
             Assert.True(Craft(1).Position.Z < 150);
+        }
+
+        [Fact]
+        public void PadUnpluggedBetweenRoundsLosesItsCraftAndScore()
+        {
+            // Pad Two is unplugged after its fall, while the round is being reset.
+            Racer.Players.Clear();
+            Play.Run(TwoPads + "100 2:LeftStick=0,-1\n2:unplug\n60\n");
+            Assert.Equal(new[] { PlayerIndex.One }, Racer.Players.Keys);
+            Assert.Equal(1, Craft(1).Score);
         }
 
         [Fact]
