@@ -29,7 +29,7 @@ namespace RacerGame
         }
         public override void Update(RealGameTime gameTime)
         {
-            // It only moves once it has grown to full size.
+            // It only moves once it has grown to full size and has somewhere to go.
             if (Entity.ScaleFactor == 1 && destination != null)
             {
                 float distance = Vector2.Distance(destination.Position2D, Position2D);
