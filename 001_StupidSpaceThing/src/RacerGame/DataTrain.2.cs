@@ -29,8 +29,8 @@ namespace RacerGame
         }
         public override void Update(RealGameTime gameTime)
         {
-            // It only moves once it has grown to full size.
-            if (Entity.ScaleFactor == 1)
+            // It only moves once it has grown to full size and has somewhere to go.
+            if (Entity.ScaleFactor == 1 && destination != null)
             {
                 float distance = Vector2.Distance(destination.Position2D, Position2D);
                 if (destination is Hive)
