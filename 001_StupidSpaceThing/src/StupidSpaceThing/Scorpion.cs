@@ -92,15 +92,13 @@ namespace StupidSpaceThing
 					lastTarget = 0;
 
 				//If the range is small enough and the cooldown is over, start shooting
-				if (targetDistance < 45.0f)
+				if (Target != null && targetDistance < 45.0f)
 				{
 					if (lastShot == 0)
 					{
 						SoundSystem.PlayCue("scorpion", Game1.Listener, AudioEmitter);
 						for (int i = 0; i < 2; i++)
 						{
-							// Target can be null here, if it died this update or none was found,
-							// while targetDistance still holds an older value.
 							Bullets.Fire(Faction.Color, this, Target, 0, gameTime);
 						}
 						lastShot++;
