@@ -72,10 +72,15 @@ namespace StupidSpaceThing
         }
         public static Bullet GetBullet(Color color, FactionEntity owner, Vector3 direction, Vector3 positionModifier, RealGameTime gameTime, bool hitTest)
         {
-            // When the pool runs dry it grows by another 1000 bullets.
-            if (bulletPool.Count == 0)
-                expandPool(1000);
-            Bullet bullet = bulletPool.Pop();
+            Bullet bullet;
+            // When the pool runs dry it grows by another 1000 bullets. The hit-test thread takes
+            // bullets too (for the fragments of what it kills), so the pool is locked.
+            lock (bulletPool)
+            {
+                if (bulletPool.Count == 0)
+                    expandPool(1000);
+                bullet = bulletPool.Pop();
+            }
             bullet.Color = color;
             bullet.Owner = owner;
             bullet.Direction = direction;
@@ -175,7 +180,8 @@ namespace StupidSpaceThing
         {
             if (thread == null)
                 return;
-            bullets.Remove(bullet);
+            lock (bullets)
+                bullets.Remove(bullet);
             if (bullet.HitTest)
             {
                 lock (thread)
@@ -268,7 +274,8 @@ namespace StupidSpaceThing
                     // node.
                     LinkedListNode<Bullet> next = current.Next;
                     Remove(bullet);
-                    bulletPool.Push(bullet);
+                    lock (bulletPool)
+                        bulletPool.Push(bullet);
                     current = next;
                 }
                 else
