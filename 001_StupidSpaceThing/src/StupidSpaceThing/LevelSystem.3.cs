@@ -55,6 +55,7 @@ namespace StupidSpaceThing {
 			Game1.Player.Entity.Armor = 1;
 			Game1.Player.CanShoot = false;
 			
+			Turret._ProductionCost = 2000;
 			Scorpion._ProductionCost = 500;
 			Scorpion._ProductionTime = 1000;
 			
