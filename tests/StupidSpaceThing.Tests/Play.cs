@@ -17,6 +17,11 @@ namespace StupidSpaceThing.Tests
     {
         public static string Run(string script, int level = 1)
         {
+            return Run(new StringReader(script), level);
+        }
+
+        public static string Run(TextReader script, int level = 1)
+        {
             // Input listeners are static and never removed: forget those of the last run, whose
             // menu is gone.
             foreach (Type type in new[] { typeof(RealInput), typeof(RacerGame.RealInput) })
@@ -27,7 +32,7 @@ namespace StupidSpaceThing.Tests
             TextReader input = Console.In;
             TextWriter output = Console.Out;
             StringWriter printed = new StringWriter();
-            Console.SetIn(new StringReader(script));
+            Console.SetIn(script);
             Console.SetOut(printed);
             try
             {
