@@ -175,9 +175,11 @@ namespace StupidSpaceThing.Tests
         [Fact]
         public void Level1FactionEliminatedBeforeItsPylonIsCaughtRebuildsTheLevel()
         {
-            string printed = Run(1, (System.Action)(() => Faction.Red.Hive.Entity.Die()), "450");
+            bool rebuilt = false;
+            string printed = Run(1, (System.Action)(() => Faction.Red.Hive.Entity.Die()), "450",
+                (System.Action)(() => rebuilt = !Faction.Red.Defeated && All.OfType<Pylon>().Count() == 4));
             Assert.Contains("You have to get the file before its faction is eliminated!", printed);
-            Assert.Equal(2, Count(printed, "Level 1 - Stealth"));
+            Assert.True(rebuilt);
         }
 
         [Fact]
@@ -197,8 +199,11 @@ namespace StupidSpaceThing.Tests
         [Fact]
         public void Level2LosingTheGreenHiveRebuildsTheLevel()
         {
-            string printed = Run(2, (System.Action)(() => Faction.Green.Hive.Entity.Die()), "450");
-            Assert.Equal(2, Count(printed, "Level 2 - Defense"));
+            bool rebuilt = false;
+            string printed = Run(2, (System.Action)(() => Faction.Green.Hive.Entity.Die()), "450",
+                (System.Action)(() => rebuilt = !Faction.Green.Hive.Entity.Dead && !Game1.Player.Died));
+            Assert.Contains(new[] { "Get your act", "Try again", "Come on", "Dammit", "Stop fooling" }, line => printed.Contains(line));
+            Assert.True(rebuilt);
         }
 
         [Fact]
@@ -237,13 +242,16 @@ namespace StupidSpaceThing.Tests
             Assert.Equal(right ? 1 : 3, Game1.Level);
         }
 
-        // The AI of level 1 builds at its hives, trains bring credits home, units fire and hit;
+        // The AI of level 1 builds at its hives, trains bring credits home, turrets and scorpions
+        // fire and hit;
         // a level 3 played first must not leave its prices behind.
         [Fact]
         public void WorldRunsOnItsOwn()
         {
             Run(3, "5");
-            bool turret = false, scorpion = false, train = false, paid = false, hit = false;
+            bool turret = false, scorpion = false, train = false, paid = false, hit = false, fired = false;
+            LinkedList<Bullet> bullets = (LinkedList<Bullet>)typeof(Bullets).GetField("bullets", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            HashSet<Type> shooters = new HashSet<Type>();
             Dictionary<DataTrain, bool> loads = new Dictionary<DataTrain, bool>();
             FieldInfo loaded = typeof(DataTrain).GetField("loaded", BindingFlags.NonPublic | BindingFlags.Instance);
             Run(1, (Func<bool>)(() =>
@@ -258,9 +266,12 @@ namespace StupidSpaceThing.Tests
                     loads[t] = now;
                 }
                 hit |= All.Any(e => !(e is Player) && e.Entity.Life < 100 && !(e is Mine && (e as Mine).Triggered));
-                return turret && scorpion && train && paid && hit;
+                lock (bullets)
+                    shooters.UnionWith(bullets.Where(b => b.HitTest).Select(b => b.Owner.GetType()));
+                fired = shooters.Contains(typeof(Turret)) && shooters.Contains(typeof(Scorpion));
+                return turret && scorpion && train && paid && hit && fired;
             }));
-            Assert.True(turret && scorpion && train && paid && hit, $"{turret} {scorpion} {train} {paid} {hit}");
+            Assert.True(turret && scorpion && train && paid && hit && fired, $"{turret} {scorpion} {train} {paid} {hit} {fired}");
         }
 
         // A scorpion whose target has died fires no more at it (it used to throw and end the game).
