@@ -100,8 +100,7 @@ namespace StupidSpaceThing.Tests
         [Fact]
         public void CraftBehindTheCameraDiesOthersScoreAndANewRoundStarts()
         {
-            // Pad Two brakes until it falls behind the camera. Scores of an earlier game would carry over.
-            Racer.Players.Clear();
+            // Pad Two brakes until it falls behind the camera.
             string printed = Play.Run(TwoPads + "150 2:LeftStick=0,-1\n60\n");
             Assert.Contains("1:0", printed.Split('\n'));
             Assert.Equal(new[] { 1, 0 }, Racer.Players.Values.Select(p => p.Score));
@@ -113,7 +112,6 @@ namespace StupidSpaceThing.Tests
         public void PadUnpluggedBetweenRoundsLosesItsCraftAndScore()
         {
             // Pad Two is unplugged after its fall, while the round is being reset.
-            Racer.Players.Clear();
             Play.Run(TwoPads + "100 2:LeftStick=0,-1\n2:unplug\n60\n");
             Assert.Equal(new[] { PlayerIndex.One }, Racer.Players.Keys);
             Assert.Equal(1, Craft(1).Score);
@@ -144,12 +142,16 @@ namespace StupidSpaceThing.Tests
             Play.Run(Multi + "Start\n\n300\nStart\n\n30\n");
             Assert.InRange(Craft(1).Position.Z, 10, 40);
             Array.Clear(TopMenu.Vibration);
-            string printed = Play.Run(TwoPads + "60\n20 RightStick=1,0\nBack\n\nA\n\n5\n");
+            // Pad One wins a round, then fires at pad Two in the next.
+            string printed = Play.Run(TwoPads + "100 2:LeftStick=0,-1\n100\n20 RightStick=1,0\nBack\n\nA\n\n5\n");
             Assert.True(TopMenu.Vibration[1] > 0);
             Assert.Equal(0, TopMenu.Vibration[0]);
             Assert.Equal(2, printed.Split('\n').Count(l => l.StartsWith("Made by")));
-            // The second game's crafts are new, at the start; unloading it leaves only None listed.
+            Assert.Contains("1:0", printed.Split('\n'));
+            // The second game's crafts are new, at the start, and its scores start from nothing;
+            // unloading it leaves only None listed.
             Assert.True(Craft(2).Position.Z < 10 && Craft(2).Entity.Life == 100);
+            Assert.All(Racer.Players.Values, p => Assert.Equal(0, p.Score));
             Assert.Single(Faction.Factions);
         }
 

@@ -101,6 +101,8 @@ namespace RacerGame
             RealInput.Listen(Buttons.A, commands);
             RealInput.Listen(Buttons.LeftTrigger, commands);
 
+            // A new game starts its scores from nothing; reset carries them only between rounds.
+            Players.Clear();
             while(!reset());
         }
 
