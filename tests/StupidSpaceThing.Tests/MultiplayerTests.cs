@@ -166,5 +166,19 @@ namespace StupidSpaceThing.Tests
                 Assert.Contains(f.DataTrains, t => t.Built);
             }
         }
+
+        [Fact]
+        public void AiHiveOutOfCreditsLeavesNoBodiesOfRefusedBuilds()
+        {
+            // The craft lives on beside the track while Green spends all it has, then 1000 frames more.
+            int bodies = 0, living = 0;
+            Play.Run(new SinglePlayerTests.Steps(new object[] { "DPadDown", "", "A", "", "5",
+                (Func<bool>)(() => Faction.Green.Credits < RacerGame.DataTrain._ProductionCost), "1000", (System.Action)(() =>
+            {
+                bodies = Racer.Simulator.BodyList.Count;
+                living = Faction.Factions.Sum(f => f.FactionEntities.Count(e => !e.Dead));
+            }) }));
+            Assert.InRange(bodies, 1, 2 * living);
+        }
     }
 }

@@ -17,7 +17,7 @@ namespace StupidSpaceThing.Tests
     /// </summary>
     public class SinglePlayerTests
     {
-        sealed class Steps : TextReader
+        internal sealed class Steps : TextReader
         {
             readonly Queue<object> steps;
             int idled;

@@ -91,7 +91,7 @@ namespace RacerGame
 
 		/// <summary>
 		/// Chooses the largest of attack, defense and economy, ties going to attack then defense,
-		/// and spends part of that weight. Example: attack 0.3, defense 0.2, economy 0.1 yields a
+		/// and, when the credits pay for it, builds it and spends part of that weight. Example: attack 0.3, defense 0.2, economy 0.1 yields a
 		/// Scorpion and attack 0.1.
 		/// </summary>
 		protected void realAI()
@@ -102,6 +102,8 @@ namespace RacerGame
 			if (attack >= economy && attack >= defense)
 			{
 				//Attack Stuff
+				if (Credits < Scorpion._ProductionCost)
+					return;
 				Hive.Produce(new Scorpion(Vector3.Zero));
 				attack -= 0.2f;
 				if (attack < 0)
@@ -110,6 +112,8 @@ namespace RacerGame
 			else if (defense >= economy)
 			{
 				// Defend Base
+				if (Credits < Turret._ProductionCost)
+					return;
 				Map.Cell turretCell = RacerGame.CurMap.GetFreeCell(Hive.Position, 15);
 				hive.Produce(new Turret(new Vector3(
 					(float)turretCell.X * RacerGame.CurMap.CellSize,
@@ -122,6 +126,8 @@ namespace RacerGame
 			else
 			{
 				// Build Data Train
+				if (Credits < DataTrain._ProductionCost)
+					return;
 				hive.Produce(new DataTrain(Vector3.Zero));
 				economy -= 0.3f;
 				if (economy < 0)
