@@ -74,17 +74,27 @@ namespace StupidSpaceThing.Tests
             Assert.Same(Faction.Green, Craft(1).Faction);
         }
 
-        // With this seed a blue mine is laid on the fourth map; the slowed green craft steers over it.
-        const string OverTheMine = "800 LeftStick=0,-1\n25 LeftStick=-1,-1 LeftTrigger=1\n300 LeftStick=0,-0.9\n";
-
         [Fact]
         public void LeftTriggerBombsAndMinesLaidAheadExplodeOnCraftsOfOtherColours()
         {
-            Racer.Random = new Random(1);
-            Play.Run(Multi + OverTheMine);
-            Assert.True(Craft(1).Entity.Life < 90);
-            // Only a mine's blast digs below ground level; the crater is on the map now under the craft.
-            Assert.Contains(Cells(Racer.CurMap), c => c.Direction < -1);
+            // After a bomb, the slowed green craft steers for the nearest mine of another colour ahead.
+            float lowest = 100;
+            bool crater = false;
+            Func<string> steer = () =>
+            {
+                RacerGame.Player craft = Craft(1);
+                lowest = Math.Min(lowest, craft.Entity.Life);
+                // Only a mine's blast digs below ground level.
+                crater |= Cells(Racer.CurMap).Concat(Cells(Racer.NextMap)).Any(c => c.Direction < -1);
+                if (crater && lowest < 90)
+                    return null;
+                RacerGame.Mine mine = Faction.Factions.Where(f => f != craft.Faction).SelectMany(f => f.FactionEntities).OfType<RacerGame.Mine>()
+                    .Where(m => !m.Dead && m.Position.Z > craft.Position.Z + 3 && m.Position.Z < Racer.NextMap.ZOffset).OrderBy(m => m.Position.Z).FirstOrDefault();
+                return "LeftStick=" + (mine == null ? 0 : MathHelper.Clamp((craft.Position.X - mine.Position.X) / 5, -1, 1)) + ",-1";
+            };
+            Play.Run(new SinglePlayerTests.Steps(new object[] { "DPadDown", "", "A", "", "LeftTrigger=1" }.Concat(Enumerable.Repeat<object>(steer, 4000))));
+            Assert.True(lowest < 90);
+            Assert.True(crater);
         }
 
         [Fact]
