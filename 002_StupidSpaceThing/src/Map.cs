@@ -559,7 +559,7 @@ namespace StupidSpaceThing
 
             Vector3[] tempVertices = new Vector3[8];
             bool inited = false;
-            public float Direction = 0f;
+            public float Direction = Map.MidHeight;
             public int AStarValue = -1;
             public void Flow()
             {

@@ -72,6 +72,20 @@ namespace StupidSpaceThing.Tests
         }
 
         [Fact]
+        public void GroundAwayFromEveryBlastStaysLevel()
+        {
+            float lowest = float.MaxValue;
+            Play.Run(string.Concat(Enumerable.Repeat("\n", 30)), () =>
+            {
+                // The wait lets the worker level the ground between frames; nothing blasts near
+                // cell (29, 45).
+                Thread.Sleep(15);
+                lowest = System.Math.Min(lowest, ((Map.Cell[,])Play.Field(Game1.CurMap, "cells"))[29, 45].Height);
+            });
+            Assert.Equal(Map.MidHeight, lowest);
+        }
+
+        [Fact]
         public void TerrainWorkerEndsWithTheGame()
         {
             Thread worker = null;
