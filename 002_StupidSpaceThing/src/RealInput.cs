@@ -43,7 +43,7 @@ namespace StupidSpaceThing
         {
             public readonly Buttons Button;
             public readonly ButtonHandler Handler;
-            private bool down = false;
+            private bool[] down = new bool[4];
 
             public ButtonListener(Buttons button, ButtonHandler handler)
             {
@@ -52,21 +52,20 @@ namespace StupidSpaceThing
             }
 
             /// <summary>
-            /// One listener is shared by all pads, so its down flag mixes their states; two pads
-            /// pressing the same button can hide each other's transitions.
+            /// One listener is shared by all pads, so it keeps a down flag for each pad.
             /// </summary>
             public void Update(GamePadState gamePadState, PlayerIndex index, GameTime gameTime)
             {
                 bool currentDown = gamePadState.IsButtonDown(this.Button);
-                if (currentDown == this.down)
+                if (currentDown == this.down[(int)index])
                     return;
                 if (currentDown)
                     this.Handler(Button, Action.Down, index, gameTime);
                 else
                     this.Handler(Button, Action.Up, index, gameTime);
-                if (this.down != currentDown && !currentDown)
+                if (this.down[(int)index] != currentDown && !currentDown)
                     this.Handler(Button, Action.Click, index, gameTime);
-                this.down = currentDown;
+                this.down[(int)index] = currentDown;
             }
         }
 

@@ -74,6 +74,14 @@ namespace StupidSpaceThing.Tests
         }
 
         [Fact]
+        public void AButtonHeldWhileASecondPadIsConnectedClicksOnlyOnRelease()
+        {
+            var seen = new List<FactionColor>();
+            Play.Run("2:LeftStick=0,0\n60 Y\n70\n", () => seen.Add(Play.Player.Faction.FactionColor));
+            Assert.Equal(new[] { FactionColor.Green, FactionColor.Yellow }, seen.Skip(2));
+        }
+
+        [Fact]
         public void LeftTriggerDentsTheGroundUnderThePlayer()
         {
             System.Threading.Thread worker = null;
