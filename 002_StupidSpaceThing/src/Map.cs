@@ -453,16 +453,16 @@ namespace StupidSpaceThing
 
                     if (steep)
                     {
-                        // Cells in the start's row or column are skipped so the shooter's own cell
-                        // does not block; the returned vector is in cell units, not world units.
-                        if (cells[y, x].Occupier != null && x != cell1.X && y != cell1.Z)
+                        // The start cell is skipped so the shooter's own cell does not block; the
+                        // returned vector is in cell units, not world units.
+                        if (cells[y, x].Occupier != null && (y != cell1.X || x != cell1.Z))
                         {
                             return new Vector2(y, x);
                         }
                     }
                     else
                     {
-                        if (cells[x, y].Occupier != null && x != cell1.X && y != cell1.Z)
+                        if (cells[x, y].Occupier != null && (x != cell1.X || y != cell1.Z))
                         {
                             return new Vector2(x, y);
                         }
@@ -484,14 +484,14 @@ namespace StupidSpaceThing
 
                     if (steep)
                     {
-                        if (cells[y, x].Occupier != null && x != cell1.X && y != cell1.Z)
+                        if (cells[y, x].Occupier != null && (y != cell1.X || x != cell1.Z))
                         {
                             return new Vector2(y, x);
                         }
                     }
                     else
                     {
-                        if (cells[x, y].Occupier != null && x != cell1.X && y != cell1.Z)
+                        if (cells[x, y].Occupier != null && (x != cell1.X || y != cell1.Z))
                         {
                             return new Vector2(x, y);
                         }
