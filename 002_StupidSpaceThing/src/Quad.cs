@@ -14,6 +14,7 @@ namespace StupidSpaceThing
 
         private static GraphicsDevice device;
         protected static BasicEffect quadEffect;
+        private static VertexDeclaration vertexDeclaration;
 
         private Texture2D texture;
 
@@ -23,6 +24,7 @@ namespace StupidSpaceThing
             quadEffect = new BasicEffect(device, null);
             quadEffect.EnableDefaultLighting();
             quadEffect.TextureEnabled = true;
+            vertexDeclaration = new VertexDeclaration(device, VertexPositionNormalTexture.VertexElements);
 
             // A unit quad in the XZ plane spanning -1..1, so Scale is a half-width.
             vertices[0].Position = new Vector3(1, 0, -1);
@@ -72,8 +74,7 @@ namespace StupidSpaceThing
             quadEffect.Texture = texture;
             quadEffect.AmbientLightColor = Color.ToVector3();
 
-            // A new declaration is created on every draw.
-            device.VertexDeclaration = new VertexDeclaration(device, VertexPositionNormalTexture.VertexElements);
+            device.VertexDeclaration = vertexDeclaration;
 
             quadEffect.Begin();
             foreach (EffectPass pass in quadEffect.CurrentTechnique.Passes)
