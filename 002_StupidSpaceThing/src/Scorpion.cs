@@ -40,9 +40,9 @@ namespace StupidSpaceThing
             {
                 if (Target != null)
                 {
-                    // Constant force of 20 toward the target. This yields NaN if both positions
-                    // coincide.
-                    Vector2 force = Vector2.Normalize(Target.Position2D - Position2D) * 20;
+                    // Constant force of 20 toward the target, none if both positions coincide.
+                    Vector2 force = Target.Position2D - Position2D;
+                    if (force != Vector2.Zero) force = Vector2.Normalize(force) * 20;
                     ApplyForce(force, false);
 
                     // Syncs the entity to its physics body after the force is applied.

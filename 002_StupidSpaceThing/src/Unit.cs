@@ -45,9 +45,9 @@ namespace StupidSpaceThing
         public void ApplyForce(Vector2 destination, float force)
         {
             Vector2 forceDir = destination - this.Position2D;
-            // If destination equals the current position this yields NaN, and ApplyForce's zero
-            // check will not catch it.
-            forceDir.Normalize();
+            // At the destination itself there is no direction; the zero force is then skipped.
+            if (forceDir != Vector2.Zero)
+                forceDir.Normalize();
             this.ApplyForce(forceDir * force, false);
         }
 
