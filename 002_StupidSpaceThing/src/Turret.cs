@@ -91,7 +91,7 @@ namespace StupidSpaceThing
                                     {
                                         Game1.SoundBank.PlayCue("explode");
                                         Bullets.Fire(Faction.Color, this, forceTo, 1.4f, gameTime);
-                                        lastShot++;
+                                        lastShot = 1;
                                     }
                                 }
                             }
