@@ -262,6 +262,7 @@ namespace StupidSpaceThing
                 @"Content\Sound\Wave Bank.xwb");
 
             motor = SoundBank.GetCue("motor_1");
+            motor.Play();
             shot = SoundBank.GetCue("shot");           
             explode = SoundBank.GetCue("explode");           
         }
