@@ -117,8 +117,8 @@ namespace StupidSpaceThing
         public void Add(FactionEntity factionEntity)
         {
             factionEntity.Faction = this;
-            // Data trains are kept only in dataTrains, never in factionEntities, so the
-            // dead-entity sweep in Update never removes them.
+            // Data trains are kept only in dataTrains, never in factionEntities, so Update
+            // sweeps the dead ones out of dataTrains on their own.
             if (factionEntity is DataTrain)
             {
                 dataTrains.AddLast(factionEntity as DataTrain);
@@ -210,6 +210,10 @@ namespace StupidSpaceThing
                     }
 
                     node = nextNode;
+                }
+                foreach (DataTrain datatrain in new List<DataTrain>(faction.DataTrains))
+                {
+                    if (datatrain.Dead) { faction.Remove(datatrain); }
                 }
 
                 // The unaffiliated faction has no decision logic of its own.
