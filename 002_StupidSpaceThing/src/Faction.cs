@@ -213,7 +213,10 @@ namespace StupidSpaceThing
                 }
                 foreach (DataTrain datatrain in new List<DataTrain>(faction.DataTrains))
                 {
-                    if (datatrain.Dead) { faction.Remove(datatrain); }
+                    if (datatrain.Dead)
+                    {
+                        faction.Remove(datatrain);
+                    }
                 }
 
                 // The unaffiliated faction has no decision logic of its own.

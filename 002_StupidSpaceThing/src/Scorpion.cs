@@ -42,7 +42,8 @@ namespace StupidSpaceThing
                 {
                     // Constant force of 20 toward the target, none if both positions coincide.
                     Vector2 force = Target.Position2D - Position2D;
-                    if (force != Vector2.Zero) force = Vector2.Normalize(force) * 20;
+                    if (force != Vector2.Zero)
+                        force = Vector2.Normalize(force) * 20;
                     ApplyForce(force, false);
 
                     // Syncs the entity to its physics body after the force is applied.
