@@ -110,8 +110,9 @@ namespace StupidSpaceThing.Tests
         [Fact]
         public void CraftBehindTheCameraDiesOthersScoreAndANewRoundStarts()
         {
-            // Pad Two brakes until it falls behind the camera.
-            string printed = Play.Run(TwoPads + "150 2:LeftStick=0,-1\n60\n");
+            // Pad Two brakes until it falls behind the camera; pad One's change of colour,
+            // pressed 45 frames in, comes due while the round is being reset.
+            string printed = Play.Run(TwoPads + "45 2:LeftStick=0,-1\nB 2:LeftStick=0,-1\n104 2:LeftStick=0,-1\n60\n");
             Assert.Contains("1:0", printed.Split('\n'));
             Assert.Equal(new[] { 1, 0 }, Racer.Players.Values.Select(p => p.Score));
             Assert.All(Racer.Players.Values, p => Assert.False(p.Dead));

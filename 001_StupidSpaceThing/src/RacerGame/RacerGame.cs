@@ -330,9 +330,12 @@ namespace RacerGame
             {
                 foreach (Faction f in Faction.Factions)
                 {
-                    foreach (FactionEntity e in f.FactionEntities)
+                    // As below, the next node is read first: a craft whose colour change comes due
+                    // moves itself to another faction's list.
+                    for (LinkedListNode<FactionEntity> n2 = f.FactionEntities.First, nn; n2 != null; n2 = nn)
                     {
-                        e.Update(gameTime);
+                        nn = n2.Next;
+                        n2.Value.Update(gameTime);
                     }
                     foreach (DataTrain t in f.DataTrains)
                     {
