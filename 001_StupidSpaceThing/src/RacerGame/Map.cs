@@ -327,7 +327,8 @@ namespace RacerGame {
 
     /// <summary>
     /// Upper bounds are exclusive, as Random.Next expects. Cells are drawn at random until one with
-    /// no occupier is found.
+    /// no occupier is found; when every cell in range is held, the first cell drawn is returned
+    /// (a Hive refunds a structure queued on a held cell).
     /// </summary>
     public Cell GetFreeCell(int fromX, int toX, int fromZ, int toZ) {
       if (fromX < 0) fromX = 0;
@@ -336,10 +337,14 @@ namespace RacerGame {
       if (toZ > Height) toZ = Height;
 
       int x, z;
+      bool free = false;
+      for (x = fromX; x < toX; x++)
+        for (z = fromZ; z < toZ; z++)
+          free |= cells[x, z].Occupier == null;
       do {
         x = RacerGame.Random.Next(fromX, toX);
         z = RacerGame.Random.Next(fromZ, toZ);
-      } while (cells[x, z].Occupier != null);
+      } while (free && cells[x, z].Occupier != null);
 
       return cells[x, z];
     }
