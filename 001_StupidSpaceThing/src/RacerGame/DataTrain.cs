@@ -85,11 +85,9 @@ namespace StupidSpaceThing
         public override void Update(StupidSpaceThing.RealGameTime gameTime)
         {
             // Only steers once fully scaled, presumably after its spawn growth, so it stays still
-            // until it reaches full size.
-            if (Entity.ScaleFactor == 1.0f)
+            // until it reaches full size, and while it has no trade portal to go to.
+            if (Entity.ScaleFactor == 1.0f && destination != null)
             {
-                // Assumes a destination was found. getDestination returns null when no trade
-                // portal exists.
                 float distance = Vector2.Distance(destination.Position2D, Position2D);
                 if (destination is Hive)
                 {
