@@ -35,7 +35,8 @@ namespace RacerGame
         {
             if (target.Entity.ColObject == null)
             {
-                return target.Position;
+                Vector2 direction = Vector2.Normalize(target.Position2D - owner.Position2D);
+                return new Vector3(direction.X, 0, direction.Y);
             }
 
             float speed = 1;
@@ -72,7 +73,7 @@ namespace RacerGame
             float y = (float)Math.Sin(finalAngle) * speed;
 
             // Returns a unit direction on the ground plane, not a position; the early return above
-            // returns a position instead.
+            // aims straight at a target that has no velocity to lead.
             return new Vector3(x, 0, y);
         }
 
@@ -130,6 +131,7 @@ namespace RacerGame
                                         entity.Entity.ApplyDamage(15, bullet.Owner);
                                         bullet.Owner.Target = entity;
                                     }
+                                    break;
                                 }
                             }
                         }
