@@ -515,10 +515,10 @@ namespace RacerGame {
         for (int x = x0; x <= x1 && x < w; x += step) {
           if (y < 0 || y >= h) break;
           if (steep) {
-            if (cells[y, x].Occupier != null && x != v0cell.X && y != v0cell.Z)
+            if (cells[y, x].Occupier != null && (y != v0cell.X || x != v0cell.Z))
               return new Vector2(y, x);
           } else {
-            if (cells[x, y].Occupier != null && x != v0cell.X && y != v0cell.Z)
+            if (cells[x, y].Occupier != null && (x != v0cell.X || y != v0cell.Z))
               return new Vector2(x, y);
           }
           error = error + deltay;
@@ -532,10 +532,10 @@ namespace RacerGame {
         for (int x = x1; x >= x0 && x >= 0; x -= step) {
           if (y < 0 || y >= h) break;
           if (steep) {
-            if (cells[y, x].Occupier != null && x != v0cell.X && y != v0cell.Z)
+            if (cells[y, x].Occupier != null && (y != v0cell.X || x != v0cell.Z))
               return new Vector2(y, x);
           } else {
-            if (cells[x, y].Occupier != null && x != v0cell.X && y != v0cell.Z)
+            if (cells[x, y].Occupier != null && (x != v0cell.X || y != v0cell.Z))
               return new Vector2(x, y);
           }
           error = error + deltay;
