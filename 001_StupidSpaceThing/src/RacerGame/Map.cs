@@ -24,6 +24,7 @@ namespace RacerGame {
     public readonly int PrimitiveCount;
 
     Queue<BombPayload> bombQueue = new Queue<BombPayload>();
+    readonly object bombLock = new object();
 
     Cell[,] cells;
 
@@ -154,7 +155,7 @@ namespace RacerGame {
     }
 
     public void Bomb(Vector2 position2D, float force, float limit) {
-      lock (bombQueue) {
+      lock (bombLock) {
         bombQueue.Enqueue(new BombPayload(position2D - new Vector2(0, zOffset), force, limit));
       }
     }
@@ -179,7 +180,8 @@ namespace RacerGame {
       foreach (EffectPass pass in effect.CurrentTechnique.Passes) {
         pass.Begin();
 
-        device.DrawUserIndexedPrimitives<VertexPositionColorTexture>(PrimitiveType.TriangleList, Vertices, 0, Vertices.Length, Indices, 0, PrimitiveCount);
+        lock (Vertices)
+          device.DrawUserIndexedPrimitives<VertexPositionColorTexture>(PrimitiveType.TriangleList, Vertices, 0, Vertices.Length, Indices, 0, PrimitiveCount);
 
         pass.End();
       }
@@ -194,7 +196,7 @@ namespace RacerGame {
       thread.SetProcessorAffinity(new int[] { 3 });
       while (thread == Thread.CurrentThread) {
         Queue<BombPayload> queue = null;
-        lock (bombQueue) {
+        lock (bombLock) {
           queue = bombQueue;
           bombQueue = new Queue<BombPayload>();
         }
@@ -238,8 +240,10 @@ namespace RacerGame {
             }
           }
 
-          // Cells relax only on passes that processed at least one bomb, not on every loop.
-          Flow();
+          // Cells relax only on passes that processed at least one bomb, not on every loop. The
+          // vertices they rewrite are not drawn meanwhile.
+          lock (Vertices)
+            Flow();
         }
         Thread.Sleep(10);
       }
