@@ -12,6 +12,7 @@ namespace RacerGame
         private static GraphicsDevice device;
 
         protected static BasicEffect quadEffect;
+        private static VertexDeclaration vertexDeclaration;
         private Texture2D texture;
 
         private static Vector2 textureUpperLeft = new Vector2(0, 0);
@@ -26,6 +27,7 @@ namespace RacerGame
             quadEffect = new BasicEffect(device, null);
             quadEffect.EnableDefaultLighting();
             quadEffect.TextureEnabled = true;
+            vertexDeclaration = new VertexDeclaration(device, VertexPositionNormalTexture.VertexElements);
 
             // U is flipped relative to X so the texture shows the right way round when seen from
             // above.
@@ -93,8 +95,7 @@ namespace RacerGame
             
 
 
-            // A new vertex declaration is created on every draw call.
-            device.VertexDeclaration = new VertexDeclaration(device, VertexPositionNormalTexture.VertexElements);
+            device.VertexDeclaration = vertexDeclaration;
             quadEffect.Begin();
             foreach (EffectPass pass in quadEffect.CurrentTechnique.Passes)
             {
