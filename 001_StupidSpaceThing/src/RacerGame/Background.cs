@@ -58,9 +58,10 @@ namespace RacerGame
             spriteBatch.End();
 
             // Max blending keeps the brighter of the two layers for each channel, so dark areas of
-            // the foreground let the background show.
+            // the foreground let the background show. It is set after an immediate Begin, which
+            // sets the blend states itself.
+            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
             device.RenderState.BlendFunction = BlendFunction.Max;
-            spriteBatch.Begin();
             spriteBatch.Draw(foreground, new Vector2(fgPos - foreground.Width, 0), Color.White);
             spriteBatch.Draw(foreground, new Vector2(fgPos, 0), Color.White);
             spriteBatch.End();
