@@ -114,11 +114,10 @@ namespace RacerGame
 
         public void Draw(RealGameTime gameTime, Camera camera)
         {
-            // Scroll offsets grow with the frame's milliseconds component only, so a frame of one
-            // second or longer adds less than its full duration. Example: 16 ms adds 0.00016 to
-            // fgPos.Y.
-            fgPos += fgSpeed * gameTime.ElapsedRealTime.Milliseconds;
-            bgPos += bgSpeed * gameTime.ElapsedRealTime.Milliseconds;
+            // Scroll offsets grow with the frame's whole duration in milliseconds. Example: 16 ms
+            // adds 0.00016 to fgPos.X.
+            fgPos += fgSpeed * (float)gameTime.ElapsedRealTime.TotalMilliseconds;
+            bgPos += bgSpeed * (float)gameTime.ElapsedRealTime.TotalMilliseconds;
 
             // Parameter names must match the effect file exactly; a missing name makes the indexer
             // return null and SetValue throw.
