@@ -111,8 +111,8 @@ namespace RacerGame
         public void ApplyForce(Vector2 destination, float force)
         {
             Vector2 f = destination - Position2D;
-            // If the destination equals the current position, Normalize gives NaN.
-            f.Normalize();
+            // At the destination there is no direction, and no force is applied.
+            if (f != Vector2.Zero) f.Normalize();
             ApplyForce(f * force, false);
         }
 
