@@ -54,7 +54,7 @@ namespace RacerGame
             this.device = device;
             this.position = position;
             this.reference = new Vector3(0, 0, 1f);
-            lookAt = reference + position;
+            lookAt = Vector3.Transform(reference, Matrix.CreateRotationX(pitch) * Matrix.CreateRotationY(yaw)) + position;
 
             // Aspect ratio and projection are fixed here, so a later viewport resize does not
             // change them.
