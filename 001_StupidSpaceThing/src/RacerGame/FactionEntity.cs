@@ -112,7 +112,8 @@ namespace RacerGame
         {
             Vector2 f = destination - Position2D;
             // At the destination there is no direction, and no force is applied.
-            if (f != Vector2.Zero) f.Normalize();
+            if (f != Vector2.Zero)
+                f.Normalize();
             ApplyForce(f * force, false);
         }
 
