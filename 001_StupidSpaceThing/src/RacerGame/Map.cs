@@ -24,6 +24,7 @@ namespace RacerGame {
     public readonly int PrimitiveCount;
 
     Queue<BombPayload> bombQueue = new Queue<BombPayload>();
+    readonly object bombLock = new object();
 
     Cell[,] cells;
 
@@ -154,7 +155,7 @@ namespace RacerGame {
     }
 
     public void Bomb(Vector2 position2D, float force, float limit) {
-      lock (bombQueue) {
+      lock (bombLock) {
         bombQueue.Enqueue(new BombPayload(position2D - new Vector2(0, zOffset), force, limit));
       }
     }
@@ -179,7 +180,8 @@ namespace RacerGame {
       foreach (EffectPass pass in effect.CurrentTechnique.Passes) {
         pass.Begin();
 
-        device.DrawUserIndexedPrimitives<VertexPositionColorTexture>(PrimitiveType.TriangleList, Vertices, 0, Vertices.Length, Indices, 0, PrimitiveCount);
+        lock (Vertices)
+          device.DrawUserIndexedPrimitives<VertexPositionColorTexture>(PrimitiveType.TriangleList, Vertices, 0, Vertices.Length, Indices, 0, PrimitiveCount);
 
         pass.End();
       }
@@ -194,7 +196,7 @@ namespace RacerGame {
       thread.SetProcessorAffinity(new int[] { 3 });
       while (thread == Thread.CurrentThread) {
         Queue<BombPayload> queue = null;
-        lock (bombQueue) {
+        lock (bombLock) {
           queue = bombQueue;
           bombQueue = new Queue<BombPayload>();
         }
@@ -238,8 +240,10 @@ namespace RacerGame {
             }
           }
 
-          // Cells relax only on passes that processed at least one bomb, not on every loop.
-          Flow();
+          // Cells relax only on passes that processed at least one bomb, not on every loop. The
+          // vertices they rewrite are not drawn meanwhile.
+          lock (Vertices)
+            Flow();
         }
         Thread.Sleep(10);
       }
@@ -327,7 +331,8 @@ namespace RacerGame {
 
     /// <summary>
     /// Upper bounds are exclusive, as Random.Next expects. Cells are drawn at random until one with
-    /// no occupier is found.
+    /// no occupier is found; when every cell in range is held, the first cell drawn is returned
+    /// (a Hive refunds a structure queued on a held cell).
     /// </summary>
     public Cell GetFreeCell(int fromX, int toX, int fromZ, int toZ) {
       if (fromX < 0) fromX = 0;
@@ -336,10 +341,14 @@ namespace RacerGame {
       if (toZ > Height) toZ = Height;
 
       int x, z;
+      bool free = false;
+      for (x = fromX; x < toX; x++)
+        for (z = fromZ; z < toZ; z++)
+          free |= cells[x, z].Occupier == null;
       do {
         x = RacerGame.Random.Next(fromX, toX);
         z = RacerGame.Random.Next(fromZ, toZ);
-      } while (cells[x, z].Occupier != null);
+      } while (free && cells[x, z].Occupier != null);
 
       return cells[x, z];
     }
@@ -510,10 +519,10 @@ namespace RacerGame {
         for (int x = x0; x <= x1 && x < w; x += step) {
           if (y < 0 || y >= h) break;
           if (steep) {
-            if (cells[y, x].Occupier != null && x != v0cell.X && y != v0cell.Z)
+            if (cells[y, x].Occupier != null && (y != v0cell.X || x != v0cell.Z))
               return new Vector2(y, x);
           } else {
-            if (cells[x, y].Occupier != null && x != v0cell.X && y != v0cell.Z)
+            if (cells[x, y].Occupier != null && (x != v0cell.X || y != v0cell.Z))
               return new Vector2(x, y);
           }
           error = error + deltay;
@@ -527,10 +536,10 @@ namespace RacerGame {
         for (int x = x1; x >= x0 && x >= 0; x -= step) {
           if (y < 0 || y >= h) break;
           if (steep) {
-            if (cells[y, x].Occupier != null && x != v0cell.X && y != v0cell.Z)
+            if (cells[y, x].Occupier != null && (y != v0cell.X || x != v0cell.Z))
               return new Vector2(y, x);
           } else {
-            if (cells[x, y].Occupier != null && x != v0cell.X && y != v0cell.Z)
+            if (cells[x, y].Occupier != null && (x != v0cell.X || y != v0cell.Z))
               return new Vector2(x, y);
           }
           error = error + deltay;
