@@ -228,6 +228,9 @@ namespace RacerGame
 
 					curNode = nextNode;
 				}
+				foreach (DataTrain dataTrain in new List<DataTrain>(faction.DataTrains))
+					if (dataTrain.Dead)
+						faction.Remove(dataTrain);
 				if (faction.Defeated)
 				{
 					foreach (DataTrain dataTrain in faction.DataTrains)

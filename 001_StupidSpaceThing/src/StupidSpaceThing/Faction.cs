@@ -131,8 +131,8 @@ namespace StupidSpaceThing {
 		public void Add( FactionEntity factionEntity ) {
 			factionEntity.Faction = this;
 			
-			// Data trains are kept only in dataTrains, never in factionEntities, so the
-			// dead-entity sweep in Update does not remove them.
+			// Data trains are kept only in dataTrains, never in factionEntities, so Update sweeps
+			// the dead ones out of dataTrains on their own.
 			if ( factionEntity is DataTrain ) {
 				dataTrains.AddLast( factionEntity as DataTrain );
 				return;
@@ -192,6 +192,11 @@ namespace StupidSpaceThing {
 						} else {
 							entity.Value.Entity.Die();
 						}
+					}
+				}
+				foreach ( DataTrain train in new List<DataTrain>( faction.DataTrains ) ) {
+					if ( train.Dead ) {
+						faction.Remove( train );
 					}
 				}
 				
