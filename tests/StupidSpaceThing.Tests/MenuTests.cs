@@ -33,5 +33,12 @@ namespace StupidSpaceThing.Tests
             Assert.Equal(1, Game1.Level);
             Assert.Contains("Level 2 - Defense", Play.Run("RightShoulder\n\nA\n\n"));
         }
+
+        // A second pad works the menu too, and a press it holds for frames counts once.
+        [Fact]
+        public void SecondPadChoosesAndStartsALevel()
+        {
+            Assert.Contains("Level 2 - Defense", Play.Run("5 2:RightShoulder\n\n2:A\n\n"));
+        }
     }
 }

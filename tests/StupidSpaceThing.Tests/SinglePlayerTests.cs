@@ -159,6 +159,18 @@ namespace StupidSpaceThing.Tests
             InOrder(printed, "Level 1 - Stealth", "Level 1 - Stealth");
         }
 
+        // An armed mine killed (as if shot) once it has grown back to full size explodes too.
+        [Fact]
+        public void MineKilledAfterArmingExplodes()
+        {
+            Mine mine = null;
+            bool died = false;
+            Run(1, (System.Action)(() => MoveTo((mine = All.OfType<Mine>().First()).Position + new Vector3(5, 0, 0))),
+                (Func<bool>)(() => mine.Triggered && mine.Entity.ScaleFactor >= 1), (System.Action)(() => mine.Entity.Die()), "3",
+                (System.Action)(() => died = Game1.Player.Died));
+            Assert.True(died);
+        }
+
         // Touching the pylons stands in for the chase (a pylon runs from a player behind it and
         // is caught from the front).
         [Fact]

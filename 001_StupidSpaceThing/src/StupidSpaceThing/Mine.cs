@@ -130,7 +130,7 @@ namespace StupidSpaceThing
                 if (triggered)
                 {
                     // On arming, it shrinks to 0.1, heals fully, then grows back by 0.02 per
-                    // update while spinning up.
+                    // update to exactly 1 (full scale) while spinning up.
                     entity.ScaleFactor = 0.1f;
                     entity.Heal(100);
                 }
@@ -139,7 +139,7 @@ namespace StupidSpaceThing
             {
                 (this.Entity as MineEntity).Spin -= 0.002f;
                 if (entity.ScaleFactor < 1)
-                    entity.ScaleFactor += 0.02f;
+                    entity.ScaleFactor = Math.Min(entity.ScaleFactor + 0.02f, 1f);
             }
 
             base.Update(gameTime);

@@ -58,13 +58,14 @@ namespace StupidSpaceThing
         }
 
         /// <summary>
-        /// Same edge logic as KeyListener, with the pad index passed on to the handler.
+        /// Same edge logic as KeyListener, kept apart for each pad, with the pad index passed on to
+        /// the handler.
         /// </summary>
         class ButtonListener
         {
             public readonly Buttons Button;
             public readonly ButtonHandler Handler;
-            bool down = false;
+            bool[] down = new bool[4];
             public ButtonListener(Buttons button, ButtonHandler handler)
             {
                 Button = button;
@@ -73,11 +74,11 @@ namespace StupidSpaceThing
             public void Update(GamePadState gamePadState, PlayerIndex index, RealGameTime gameTime)
             {
                 var isDown = gamePadState.IsButtonDown(Button);
-                if (isDown == down) return;
+                if (isDown == down[(int)index]) return;
                 if (isDown) Handler(Button, Action.Down, index, gameTime); else Handler(Button, Action.Up, index, gameTime);
-                if (down != isDown && isDown == false)
+                if (down[(int)index] != isDown && isDown == false)
                     Handler(Button, Action.Click, index, gameTime);
-                down = isDown;
+                down[(int)index] = isDown;
                 
             }
 
@@ -111,7 +112,7 @@ namespace StupidSpaceThing
 
             foreach (var i in GamePadIndices)
             {
-                GamePadState buttonState = GamePad.GetState(PlayerIndex.One);
+                GamePadState buttonState = GamePad.GetState(i);
                 if(buttonState.IsConnected)
                 foreach (var listener in buttonListeners)
                     listener.Update(buttonState, i, gameTime);
