@@ -9,7 +9,8 @@ namespace StupidSpaceThing
 {
     /// <summary>
     /// Pooled bullet store. Live bullets sit in one list drawn and updated on the game thread, and
-    /// a second list is hit-tested on a background thread that locks on the thread object.
+    /// a second list is hit-tested on a background thread that locks on World and on the thread
+    /// object.
     /// </summary>
     static class Bullets
     {
@@ -22,14 +23,21 @@ namespace StupidSpaceThing
             get { return bulletPool.Count; }
         }
         /// <summary>
-        /// Ends the hit-test thread and waits for it. Fire, Remove and HitTest do nothing while no
-        /// thread exists.
+        /// Held by the hit-test thread for each pass and by the game thread while it updates or
+        /// draws a game, so hits (damage, deaths, pushes, targets) never land in the middle of a
+        /// frame.
+        /// </summary>
+        public static readonly object World = new object();
+        /// <summary>
+        /// Ends the hit-test thread and waits for it, unless the caller holds World: the thread is
+        /// then in no pass and ends once it gets World. Fire, Remove and HitTest do nothing while
+        /// no thread exists.
         /// </summary>
         public static void Stop()
         {
             Thread old = thread;
             thread = null;
-            if (old != null)
+            if (old != null && !Monitor.IsEntered(World))
                 old.Join();
         }
         public static void Init(GraphicsDevice _device)
@@ -105,9 +113,9 @@ namespace StupidSpaceThing
         public static Vector3 FirePredict(RealGameTime gameTime, FactionEntity owner, FactionEntity target)
         {
             // Targets without a collision object have no velocity to lead, so the bullet aims at
-            // where the target is now.
+            // where the target is now; like the path below, this returns a unit direction.
             if (target.Entity.ColObject == null)
-                return target.Position;
+                return Vector3.Normalize(target.Position - owner.Position);
             // The bullet speed is taken as one unit per step, matching Bullet.Speed.
             float v = 1;
 
@@ -209,18 +217,23 @@ namespace StupidSpaceThing
             Thread me = Thread.CurrentThread;
             while (thread == me)
             {
+                lock (World)
                 lock (me)
                 {
+                    // Stop may have run while this thread waited for World.
+                    if (thread != me)
+                        break;
                     foreach (Bullet bullet in bulletsHitTest)
                     {
                         // Bullets that have faded out are skipped. A bullet that has hit something
-                        // gets Intensity 0 right away, so it hits only once.
+                        // gets Intensity 0 right away and is tested no further, so it hits only
+                        // once.
                         if (bullet.Intensity != 0)
                         {
                             foreach (LinkedList<FactionEntity> list in hitEntities)
                             {
                                 LinkedListNode<FactionEntity> current = list.First;
-                                while (current != null)
+                                while (current != null && bullet.Intensity != 0)
                                 {
                                     FactionEntity entity = current.Value;
                                     if (ReferenceEquals(entity, bullet.Owner)
@@ -320,8 +333,9 @@ namespace StupidSpaceThing
                 }
             }
 
-            // Only count minus 3 points are drawn, so with a single bullet nothing is drawn.
-            int single = count - 3;
+            // A point list draws one primitive per point, so all count points are drawn, three for
+            // each bullet.
+            int single = count;
 
             if (single > 0)
             {
@@ -382,20 +396,19 @@ namespace StupidSpaceThing
                 jitterNumbers = new float[jitterTotal * 3];
                 for (int i = 0; i < jitterTotal; i++)
                 {
-                    // Each pass writes i, i+1 and i+2, so the slots overlap and only the first 302
-                    // of the 900 entries are filled.
-                    jitterNumbers[i] = (float)MenuSystem.TopMenu.Rand.NextDouble() * jitter - jitter / 2;
-                    jitterNumbers[i + 1] = (float)MenuSystem.TopMenu.Rand.NextDouble() * jitter - jitter / 2;
-                    jitterNumbers[i + 2] = (float)MenuSystem.TopMenu.Rand.NextDouble() * jitter - jitter / 2;
+                    // Each pass fills the three components of one of the 300 vectors.
+                    jitterNumbers[i * 3] = (float)MenuSystem.TopMenu.Rand.NextDouble() * jitter - jitter / 2;
+                    jitterNumbers[i * 3 + 1] = (float)MenuSystem.TopMenu.Rand.NextDouble() * jitter - jitter / 2;
+                    jitterNumbers[i * 3 + 2] = (float)MenuSystem.TopMenu.Rand.NextDouble() * jitter - jitter / 2;
                 }
             }
         }
         /// <summary>
-        /// Returns offsets in the range [-0.05, 0.05), cycling through 300 start positions.
+        /// Returns offsets in the range [-0.05, 0.05), cycling through the table's 300 vectors.
         /// </summary>
         public static Vector3 Jitter()
         {
-            Vector3 jit = new Vector3(jitterNumbers[jitterCount], jitterNumbers[jitterCount + 1], jitterNumbers[jitterCount + 2]);
+            Vector3 jit = new Vector3(jitterNumbers[jitterCount * 3], jitterNumbers[jitterCount * 3 + 1], jitterNumbers[jitterCount * 3 + 2]);
             jitterCount += 1;
             if (jitterCount == jitterTotal)
                 jitterCount = 0;

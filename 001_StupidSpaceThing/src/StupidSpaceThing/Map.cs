@@ -318,10 +318,11 @@ namespace StupidSpaceThing
 
 			while (thread == Thread.CurrentThread)
 			{
-				// Runs without a lock while the main thread writes Direction in Flow and reads
-				// Vertices in Draw.
-				foreach (Cell cell in cells)
-					cell.Flow();
+				// Holds the map's lock, which Flow takes to write Direction, for one pass over the
+				// cells. Draw reads Vertices without it.
+				lock (this)
+					foreach (Cell cell in cells)
+						cell.Flow();
 
 				Thread.Sleep(30);
 			}
@@ -532,14 +533,14 @@ namespace StupidSpaceThing
 
 					if (steep)
 					{
-						// Skips any cell sharing a row or column with the start cell, not only the
-						// start cell itself. Returns cell coordinates, not world coordinates.
-						if (cells[y, x].Occupier != null && x != c0.X && y != c0.Z)
+						// Skips only the start cell itself. Returns cell coordinates, not world
+						// coordinates.
+						if (cells[y, x].Occupier != null && cells[y, x] != c0)
 							return new Vector2(y, x);
 					}
 					else
 					{
-						if (cells[x, y].Occupier != null && x != c0.X && y != c0.Z)
+						if (cells[x, y].Occupier != null && cells[x, y] != c0)
 							return new Vector2(x, y);
 					}
 
@@ -561,12 +562,12 @@ namespace StupidSpaceThing
 
 					if (steep)
 					{
-						if (cells[y, x].Occupier != null && x != c0.X && y != c0.Z)
+						if (cells[y, x].Occupier != null && cells[y, x] != c0)
 							return new Vector2(y, x);
 					}
 					else
 					{
-						if (cells[x, y].Occupier != null && x != c0.X && y != c0.Z)
+						if (cells[x, y].Occupier != null && cells[x, y] != c0)
 							return new Vector2(x, y);
 					}
 

@@ -365,7 +365,8 @@ namespace StupidSpaceThing.MenuSystem
                 if (!Paused && controllerConnected)
                 {
                     updateRealGameTime(gameTime);
-                    game.Update(realGameTime);
+                    lock (Bullets.World)
+                        game.Update(realGameTime);
                 }
             }
             else
@@ -439,7 +440,8 @@ namespace StupidSpaceThing.MenuSystem
             // loaded.
             if (runGame && controllerConnected)
             {
-                game.Draw(realGameTime);
+                lock (Bullets.World)
+                    game.Draw(realGameTime);
             }
             else
             {
