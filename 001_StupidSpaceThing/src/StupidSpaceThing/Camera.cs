@@ -49,7 +49,7 @@ namespace StupidSpaceThing
             this.device = device;
             this.position = position;
             reference = new Vector3(0, 0, 1f);
-            lookAt = reference + position;
+            lookAt = Vector3.Transform(reference, Matrix.CreateRotationX(pitch) * Matrix.CreateRotationY(yaw)) + position;
             aspectRatio = (float)device.Viewport.Width / device.Viewport.Height;
             nearPlane = 0.01f;
             // Matches the fog end of the Menu preset, 180.

@@ -125,6 +125,7 @@ namespace StupidSpaceThing
                         priorityGuide.Callback();
                     }
                     priorityGuide = null;
+                    priorityForce = false;
                 }
                 else
                 {

@@ -24,10 +24,9 @@ namespace StupidSpaceThing {
 			new Green( Game1.CurMap.BottomLeft + new Vector3( -30, 0, 30 ) );
 			
 			int count = 6;
-			// With count 6 the step is 2π/5, so i=0 and i=5 both land at angle 0 and two turrets
-			// share one spot; the six turrets cover five distinct positions 30 units from the
-			// hive.
-			float cellRadians = (float)(Math.PI * 2 / (count-1));
+			// With count 6 the step is 2π/6, so the six turrets stand evenly spaced 30 units from
+			// the hive.
+			float cellRadians = (float)(Math.PI * 2 / count);
 			foreach ( Faction faction in Faction.Factions ) {
 				if ( faction != Faction.None ) {
 					for ( int i=0; i<count; i++ ) {

@@ -102,9 +102,8 @@ namespace StupidSpaceThing
             quadEffect.Texture = texture;
             quadEffect.AmbientLightColor = Color.ToVector3();
 
-            // This path builds a new declaration on every draw, while DrawOpaque reuses the one
-            // made in InitGraphics.
-            device.VertexDeclaration = new VertexDeclaration(device, VertexPositionNormalTexture.VertexElements);
+            // Reuses the declaration made in InitGraphics, as DrawOpaque does.
+            device.VertexDeclaration = vertexDeclaration;
 
             quadEffect.Begin();
             foreach (EffectPass pass in quadEffect.CurrentTechnique.Passes)

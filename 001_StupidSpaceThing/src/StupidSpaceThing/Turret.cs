@@ -56,7 +56,7 @@ namespace StupidSpaceThing {
                   if (Math.Abs(forceDiff.X) < this.shootWithin && Math.Abs(forceDiff.Y) < this.shootWithin) {
                     SoundSystem.PlayCue("shot_enemy2", Game1.Listener, this.AudioEmitter);
                     Bullets.Fire(this.Faction.Color, this, force3d, 1.4f, gameTime);
-                    this.lastShot++;
+                    this.lastShot = 1;
                   }
                 }
               }
