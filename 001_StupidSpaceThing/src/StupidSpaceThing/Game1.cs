@@ -569,8 +569,8 @@ namespace StupidSpaceThing
             Listener.Velocity = Player.Entity.ColObject.LinearVelocity;
 
             GuideSystem.Update(gameTime);
-            // The game loop runs at a fixed step, so ElapsedGameTime is 1/60 s in every frame and
-            // the simulator steps its whole milliseconds, 0.016 s.
+            // Milliseconds is only the 0 to 999 part of the elapsed time, so a frame of a second
+            // or longer is passed in short.
             Simulator.Update(gameTime.ElapsedGameTime.Milliseconds * 0.001f);
 
             PathMover.Update(gameTime);

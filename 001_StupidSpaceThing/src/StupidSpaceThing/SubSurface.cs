@@ -102,8 +102,8 @@ namespace StupidSpaceThing
 
         public void Draw(RealGameTime gameTime, Camera camera)
         {
-            // The game loop runs at a fixed step, so ElapsedGameTime is 1/60 s in every frame and
-            // its whole milliseconds (16) set how far the layers scroll.
+            // TimeSpan.Milliseconds is only the millisecond component, 0 to 999, so a frame of a
+            // second or more scrolls less than its real duration.
             fgPos += fgSpeed * gameTime.ElapsedGameTime.Milliseconds;
             bgPos += bgSpeed * gameTime.ElapsedGameTime.Milliseconds;
 
