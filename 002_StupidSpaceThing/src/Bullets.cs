@@ -35,13 +35,14 @@ namespace StupidSpaceThing
 
         /// <summary>
         /// Unit direction on the ground plane toward where a target moving at its body velocity
-        /// meets a bullet of speed 1; a target without a body gives its position instead.
+        /// meets a bullet of speed 1; a target without a body is aimed at where it is now.
         /// </summary>
         public static Vector3 FirePredict(GameTime gameTime, FactionEntity owner, FactionEntity target)
         {
             if (target.Entity.ColObject == null)
             {
-                return target.Position;
+                Vector2 direction = Vector2.Normalize(target.Position2D - owner.Position2D);
+                return new Vector3(direction.X, 0, direction.Y);
             }
 
             float speed = 1;
@@ -117,6 +118,7 @@ namespace StupidSpaceThing
                             entity.Entity.ApplyDamage(15, bullet.Owner);
                             bullet.Owner.Target = entity;
                         }
+                        break;
                     }
                 }
             }

@@ -620,9 +620,11 @@ namespace StupidSpaceThing
             {
                 pass.Begin();
                 
-                device.DrawUserIndexedPrimitives(PrimitiveType.TriangleList, 
-                    CurMap.Vertices, 0, CurMap.Vertices.Length,
-                    CurMap.Indices, 0, CurMap.PrimitiveCount);
+                // The terrain worker does not rewrite the vertices while they are drawn.
+                lock (CurMap.Vertices)
+                    device.DrawUserIndexedPrimitives(PrimitiveType.TriangleList, 
+                        CurMap.Vertices, 0, CurMap.Vertices.Length,
+                        CurMap.Indices, 0, CurMap.PrimitiveCount);
 
                 pass.End();
             }

@@ -38,6 +38,7 @@ namespace StupidSpaceThing
             }
         }
         private Queue<BombPayload> bombQueue = new Queue<BombPayload>();
+        private readonly object bombLock = new object();
         private Thread thread;
 
         private readonly int step = 1;
@@ -188,7 +189,7 @@ namespace StupidSpaceThing
         {
             // Callers on the game thread only enqueue here; cell targets are changed on the worker
             // thread alone.
-            lock (bombQueue) { bombQueue.Enqueue(new BombPayload(position2D, force, limit)); }
+            lock (bombLock) { bombQueue.Enqueue(new BombPayload(position2D, force, limit)); }
         }
 
         private void bombProcess()
@@ -198,7 +199,7 @@ namespace StupidSpaceThing
                 // The pending queue is swapped for a fresh one under the lock so that game-thread
                 // Bomb calls never wait while the terrain is being reshaped.
                 Queue<BombPayload> queue = null;
-                lock (bombQueue)
+                lock (bombLock)
                 {
                     queue = bombQueue;
                     bombQueue = new Queue<BombPayload>();
@@ -261,8 +262,9 @@ namespace StupidSpaceThing
 
                     // Flow runs only after a batch of bombs, so levelling happens on the worker at
                     // most once every 10 ms while bombs keep coming in, and not at all when the
-                    // queue is idle.
-                    Flow();
+                    // queue is idle. The vertices it rewrites are not drawn meanwhile.
+                    lock (Vertices)
+                        Flow();
                 }
                 Thread.Sleep(10);
             }
@@ -370,8 +372,8 @@ namespace StupidSpaceThing
         }
 
         /// <summary>
-        /// Upper bounds are exclusive. It samples randomly until a free cell turns up, so the call
-        /// never returns if the range holds no free cell.
+        /// Upper bounds are exclusive. It samples randomly until a free cell turns up; if the range
+        /// holds no free cell, the first cell drawn is returned.
         /// </summary>
         public Cell GetFreeCell(int fromX, int toX, int fromZ, int toZ)
         {
@@ -380,12 +382,16 @@ namespace StupidSpaceThing
             if (fromZ < 0) fromZ = 0;
             if (toZ > Height) toZ = Height;
 
+            bool free = false;
+            for (int x = fromX; x < toX; x++)
+                for (int z = fromZ; z < toZ; z++)
+                    free |= cells[x, z].Occupier == null;
             while (true)
             {
                 int x = Game1.Random.Next(fromX, toX);
                 int z = Game1.Random.Next(fromZ, toZ);
 
-                if (cells[x, z].Occupier == null)
+                if (!free || cells[x, z].Occupier == null)
                 {
                     return cells[x, z];
                 }

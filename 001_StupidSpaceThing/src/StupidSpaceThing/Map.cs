@@ -253,9 +253,11 @@ namespace StupidSpaceThing
 			{
 				pass.Begin();
 
-				device.DrawUserIndexedPrimitives<VertexPositionColorTexture>(PrimitiveType.TriangleList,
-					Vertices, 0, Vertices.Length,
-					Indices, 0, PrimitiveCount);
+				// The flow thread does not rewrite the vertices while they are drawn.
+				lock (this)
+					device.DrawUserIndexedPrimitives<VertexPositionColorTexture>(PrimitiveType.TriangleList,
+						Vertices, 0, Vertices.Length,
+						Indices, 0, PrimitiveCount);
 
 				pass.End();
 			}
@@ -318,8 +320,8 @@ namespace StupidSpaceThing
 
 			while (thread == Thread.CurrentThread)
 			{
-				// Holds the map's lock, which Flow takes to write Direction, for one pass over the
-				// cells. Draw reads Vertices without it.
+				// Holds the map's lock, which Flow takes to write Direction and Draw takes to read
+				// Vertices, for one pass over the cells.
 				lock (this)
 					foreach (Cell cell in cells)
 						cell.Flow();
@@ -448,13 +450,17 @@ namespace StupidSpaceThing
 				toZ = Height - 1;
 
 			int x, z;
-			// Loops forever if every cell in the range is occupied. It throws if a clamped range
-			// is empty.
+			// If every cell in the range is occupied, the first cell drawn is returned. It throws
+			// if a clamped range is empty.
+			bool free = false;
+			for (x = fromX; x < toX; x++)
+				for (z = fromZ; z < toZ; z++)
+					free |= cells[x, z].Occupier == null;
 			do
 			{
 				x = Game1.Random.Next(fromX, toX);
 				z = Game1.Random.Next(fromZ, toZ);
-			} while (cells[x, z].Occupier != null);
+			} while (free && cells[x, z].Occupier != null);
 
 			return cells[x, z];
 		}
