@@ -98,6 +98,20 @@ namespace StupidSpaceThing.Tests
         }
 
         [Fact]
+        public void GroundAwayFromEveryBlastStaysLevel()
+        {
+            // The crafts press the ground under them from the first frame; the rest stays level.
+            int lowCells = 0;
+            System.Action look = () =>
+            {
+                System.Threading.Thread.Sleep(15); // the bomb thread levels the ground between frames
+                lowCells = Math.Max(lowCells, Cells(Racer.CurMap).Count(c => c.Height < RacerGame.Map.MidHeight - 0.1f));
+            };
+            Play.Run(new SinglePlayerTests.Steps(new object[] { "DPadDown", "", "A", "" }.Concat(Enumerable.Repeat(new object[] { look, "" }, 20).SelectMany(s => s))));
+            Assert.InRange(lowCells, 1, Cells(Racer.CurMap).Count() / 2);
+        }
+
+        [Fact]
         public void MineSparesACraftOfItsOwnColour()
         {
             Racer.Random = new Random(1);

@@ -362,7 +362,7 @@ namespace RacerGame {
       int[] indices;
       int vertexOffset, indexOffset;
       bool inited;
-      public float Direction;
+      public float Direction = Map.MidHeight;
       public Cell[] Neighbors;
 
       public int ManhattenDistance(Cell other) {
