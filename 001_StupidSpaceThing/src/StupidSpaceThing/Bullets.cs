@@ -113,9 +113,13 @@ namespace StupidSpaceThing
         public static Vector3 FirePredict(RealGameTime gameTime, FactionEntity owner, FactionEntity target)
         {
             // Targets without a collision object have no velocity to lead, so the bullet aims at
-            // where the target is now; like the path below, this returns a unit direction.
+            // where the target is now; like the path below, this returns a unit direction in the
+            // X-Z plane.
             if (target.Entity.ColObject == null)
-                return Vector3.Normalize(target.Position - owner.Position);
+            {
+                Vector2 direction = Vector2.Normalize(target.Position2D - owner.Position2D);
+                return new Vector3(direction.X, 0, direction.Y);
+            }
             // The bullet speed is taken as one unit per step, matching Bullet.Speed.
             float v = 1;
 
