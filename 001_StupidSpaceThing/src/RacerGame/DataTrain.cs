@@ -1,102 +1,45 @@
-using StupidSpaceThing;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using FarseerGames.FarseerPhysics.Factories;
+using StupidSpaceThing;
 
 namespace RacerGame
 {
-    class DataTrainEntity : FlyingEntity
-    {
-        /// <summary>
-        /// The loaded and unloaded models are shared by all trains. InitModel must run before any
-        /// train is built.
-        /// </summary>
-        private static Model _loaded;
-        private static Model _unloaded;
-        private static Matrix[] _loadedTransforms;
-        private static Matrix[] _unloadedTransforms;
-
-        public static void InitModel(Model loaded, Model unloaded)
-        {
-            _loaded = loaded;
-            _loadedTransforms = Entity.getTransforms(_loaded);
-
-            _unloaded = unloaded;
-            _unloadedTransforms = Entity.getTransforms(_unloaded);
-        }
-
-        /// <summary>
-        /// Passes a null model to the base and sets the real one straight after, so the shown model
-        /// tracks the cargo state.
-        /// </summary>
-        public DataTrainEntity(Vector3 position)
-            : base(null, position + Map.MaxHeightOffset, Quaternion.Identity, 0.002f)
-        {
-            setModel(_unloaded, _unloadedTransforms);
-            DoRotateToAngle = true;
-        }
-
-        public void SetModel(bool loaded)
-        {
-            if (loaded)
-            {
-                setModel(_loaded, _loadedTransforms);
-            }
-            else
-            {
-                setModel(_unloaded, _unloadedTransforms);
-            }
-        }
-
-        public override void Update(StupidSpaceThing.RealGameTime gameTime)
-        {
-            base.Update(gameTime);
-        }
-    }
-}
-
-namespace StupidSpaceThing
-{
-    using RacerGame;
-
     /// <summary>
-    /// Cargo unit that goes to the nearest trade portal, loads up, and returns to its faction hive,
-    /// where it earns 500 credits per trip.
+    /// A cargo unit that goes back and forth between the nearest trade portal and its faction's
+    /// hive, earning credits for each delivery.
     /// </summary>
     class DataTrain : Unit
     {
+        public override int ProductionTime
+        {
+            get { return _ProductionTime; }
+        }
+        public override int ProductionCost
+        {
+            get { return _ProductionCost; }
+        }
         public static int _ProductionTime = 4000;
-        public override int ProductionTime { get { return _ProductionTime; } }
-
         public static int _ProductionCost = 500;
-        public override int ProductionCost { get { return _ProductionCost; } }
-
-        bool loaded = false;
-        FactionEntity destination;
-
+        private bool loaded = false;
+        private FactionEntity destination;
         public DataTrain(Vector3 position)
             : base(new DataTrainEntity(position))
         {
-
-            // Starts unloaded, so the first destination is the nearest trade portal.
             destination = getDestination();
         }
-
-        public override void Update(StupidSpaceThing.RealGameTime gameTime)
+        public override void Update(RealGameTime gameTime)
         {
-            // Only steers once fully scaled, presumably after its spawn growth, so it stays still
-            // until it reaches full size, and while it has no trade portal to go to.
-            if (Entity.ScaleFactor == 1.0f && destination != null)
+            // It only moves once it has grown to full size and has somewhere to go.
+            if (Entity.ScaleFactor == 1 && destination != null)
             {
                 float distance = Vector2.Distance(destination.Position2D, Position2D);
                 if (destination is Hive)
                 {
-                    if (distance < 1.0f)
+                    if (distance < 1)
                     {
-                        // The cargo flag is cleared before getDestination, so the next target is a
-                        // portal. On the portal side it is set first, so the next target is the
-                        // hive.
                         loaded = false;
+                        // Credits are paid only when the unit reaches the hive loaded, which is
+                        // what getDestination targets when loaded is true.
                         Faction.Credits += 500;
                         destination = getDestination();
                         (entity as DataTrainEntity).SetModel(false);
@@ -104,45 +47,32 @@ namespace StupidSpaceThing
                 }
                 else if (destination is TradePortal)
                 {
-                    if (distance < 1.0f)
+                    if (distance < 1)
                     {
                         loaded = true;
                         destination = getDestination();
                         (entity as DataTrainEntity).SetModel(true);
                     }
                 }
-                ApplyForce(destination.Position2D, 15.0f);
+                ApplyForce(destination.Position2D, 15);
             }
             base.Update(gameTime);
         }
-
-        /// <summary>
-        /// When loaded, returns the own hive. Otherwise returns the trade portal owned by the
-        /// neutral faction that is closest in straight-line distance, or null if there is none.
-        /// </summary>
         private FactionEntity getDestination()
         {
             if (loaded)
-            {
                 return Faction.Hive;
-            }
             else
             {
-                FactionEntity destination = null;
-                float distance = float.MaxValue;
-                foreach (var structure in Faction.None.Structures)
+                FactionEntity target = null;
+                foreach (Structure structure in Faction.None.Structures)
                 {
                     if (structure is TradePortal)
-                    {
-                        float d = Vector2.Distance(structure.Position2D, Position2D);
-                        if (d < distance)
-                        {
-                            destination = structure;
-                            distance = d;
-                        }
-                    }
+                        if (target == null || Vector2.Distance((structure as TradePortal).Position2D, Position2D) < Vector2.Distance(target.Position2D, Position2D))
+                            target = (structure as TradePortal);
                 }
-                return destination;
+                // Returns null when the neutral faction has no trade portals.
+                return target;
             }
         }
     }
