@@ -58,7 +58,7 @@ namespace RacerGame
 
             // Aspect ratio and projection are fixed here, so a later viewport resize does not
             // change them.
-            aspectRatio = (float)device.Viewport.Width / (float)device.Viewport.Height;
+            aspectRatio = (float)device.Viewport.Width / device.Viewport.Height;
             nearPlane = 0.01f;
             farPlane = 250;
             fieldOfView = 45f;

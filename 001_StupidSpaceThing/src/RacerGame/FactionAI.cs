@@ -116,9 +116,9 @@ namespace RacerGame
 					return;
 				Map.Cell turretCell = RacerGame.CurMap.GetFreeCell(Hive.Position, 15);
 				hive.Produce(new Turret(new Vector3(
-					(float)turretCell.X * RacerGame.CurMap.CellSize,
+					turretCell.X * RacerGame.CurMap.CellSize,
 					0,
-					(float)turretCell.Z * RacerGame.CurMap.CellSize)));
+					turretCell.Z * RacerGame.CurMap.CellSize)));
 				defense -= 0.5f;
 				if (defense < 0)
 					defense = 0;
@@ -158,9 +158,9 @@ namespace RacerGame
 				}
 				Map.Cell turretCell = RacerGame.CurMap.GetFreeCell(Hive.Position, 15);
 				hive.Produce(new Turret(new Vector3(
-					(float)turretCell.X * RacerGame.CurMap.CellSize,
+					turretCell.X * RacerGame.CurMap.CellSize,
 					0,
-					(float)turretCell.Z * RacerGame.CurMap.CellSize)));
+					turretCell.Z * RacerGame.CurMap.CellSize)));
 			}
 			
 			if (Credits >= Scorpion._ProductionCost && Credits > 500)

@@ -73,7 +73,7 @@ namespace RacerGame
                         currentPlayerNumber--;
                 }
 
-                float factor = ((float)currentPlayerNumber / (float)(RacerGame.Players.Count - 1));
+                float factor = ((float)currentPlayerNumber / (RacerGame.Players.Count - 1));
 
                 // Negative or zero Y is never scaled, so braking and reversing are unaffected.
                 if (force.Y > 0) // weaker acceleration

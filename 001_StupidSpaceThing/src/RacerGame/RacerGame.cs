@@ -169,7 +169,7 @@ namespace RacerGame
             // Players are spaced 10 units apart and centred on the map's middle column; with 3
             // pads, sep is 10 and x is 10, so the offsets from centre are +10, 0, -10.
             float sep = 10;
-            float x = (float)10 * (padsConnected - 1) / (float)2;
+            float x = 10f * (padsConnected - 1) / 2;
             foreach (PlayerIndex pi in RealInput.GamePadIndices)
             {
                 
@@ -379,7 +379,7 @@ namespace RacerGame
 
             // Elapsed time is taken from Milliseconds, so only the sub-second part of the frame
             // time reaches the simulator, in seconds.
-            Simulator.Update((float)gameTime.ElapsedGameTime.Milliseconds * 0.001f);
+            Simulator.Update(gameTime.ElapsedGameTime.Milliseconds * 0.001f);
 
             PathMover.Update(gameTime);
 

@@ -324,7 +324,7 @@ namespace RacerGame
                 for (int i = 0; i < numberOfSpots; i++)
                 {
                     spotList[i] = new Spot(
-                        new Vector2((float)rand.Next(width), (float)rand.Next(height)),
+                        new Vector2(rand.Next(width), rand.Next(height)),
                         new Vector2((float)(rand.NextDouble() * 2) - 1, (float)(rand.NextDouble() * 2) - 1),
                         rand.NextDouble() > (1f / 3f) ? (rand.NextDouble() > 0.5 ? Color.Red : Color.Blue) : Color.Lime
                         );
