@@ -68,8 +68,8 @@ namespace RacerGame
                 foreach (Structure structure in Faction.None.Structures)
                 {
                     if (structure is TradePortal)
-                        if (target == null || Vector2.Distance((structure as TradePortal).Position2D, Position2D) < Vector2.Distance(target.Position2D, Position2D))
-                            target = (structure as TradePortal);
+                        if (target == null || Vector2.Distance(structure.Position2D, Position2D) < Vector2.Distance(target.Position2D, Position2D))
+                            target = structure;
                 }
                 // Returns null when the neutral faction has no trade portals.
                 return target;

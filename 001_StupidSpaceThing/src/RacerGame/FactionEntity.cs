@@ -145,7 +145,7 @@ namespace RacerGame
         public override int ProductionCost { get { return _ProductionCost; } }
 
         public Sunstar(Vector3 position)
-            : base((FlyingEntity)new SunstarEntity(position))
+            : base(new SunstarEntity(position))
         {
             // This heavier modifier makes the Sunstar press the map ten times harder than the
             // default.

@@ -360,7 +360,7 @@ namespace RacerGame
                 // X is negated so stick-left moves left under the camera orientation used here.
                 v.X = -v.X;
                 p.Value.ApplyChainedForce(v, true);
-                if (gps.ThumbSticks.Right.X != 0 || gps.ThumbSticks.Right.Y != 0) Bullets.Fire(Color.White, (FactionEntity)p.Value, new Vector3(-gps.ThumbSticks.Right.X, 0, gps.ThumbSticks.Right.Y), 0, gameTime);
+                if (gps.ThumbSticks.Right.X != 0 || gps.ThumbSticks.Right.Y != 0) Bullets.Fire(Color.White, p.Value, new Vector3(-gps.ThumbSticks.Right.X, 0, gps.ThumbSticks.Right.Y), 0, gameTime);
                 switch (p.Key)
                 {
                     default:
