@@ -187,7 +187,7 @@ namespace RacerGame
 
             // Sized for five vertices per bullet but only three are filled, so the trailing
             // vertices keep default position and color and are drawn too.
-            VertexPositionColor[] vertices = new VertexPositionColor[bullets.Count*1*5];
+            VertexPositionColor[] vertices = new VertexPositionColor[bullets.Count*5];
             int start = 0;
             foreach (var bullet in bullets)
             {
