@@ -191,11 +191,11 @@ namespace RacerGame
             int start = 0;
             foreach (var bullet in bullets)
             {
-                Vector4 vector4 = bullet.Color.ToVector4();
+                Vector4 colorVector = bullet.Color.ToVector4();
                 // Alpha carries the fade intensity, so a dying bullet dims under the additive
                 // blend.
-                vector4.W = bullet.Intensity;
-                Color color = new Color(vector4);
+                colorVector.W = bullet.Intensity;
+                Color color = new Color(colorVector);
                 vertices[start].Position = bullet.Position + 0.5f * bullet.Direction;
                 vertices[start].Color = color;
                 vertices[start+1].Position = bullet.Position - 0.5f * bullet.Direction;
