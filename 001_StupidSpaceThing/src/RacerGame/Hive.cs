@@ -62,12 +62,12 @@ namespace RacerGame
         {
             if (production != null)
             {
-                // Over is the time left in milliseconds; for example, with 6000 total and 1500
+                // remaining is the time left in milliseconds; for example, with 6000 total and 1500
                 // left, the scale is 0.75.
-                float Over = (float)(productionStart + production.ProductionTime - gameTime.TotalRealGameTime.TotalMilliseconds);
+                float remaining = (float)(productionStart + production.ProductionTime - gameTime.TotalRealGameTime.TotalMilliseconds);
                 // An entity killed during production ends its slot at once, without a refund or a
                 // path.
-                if (Over <= 0 || production.Entity.Dead)
+                if (remaining <= 0 || production.Entity.Dead)
                 {
                     if (!production.Entity.Dead)
                     {
@@ -98,7 +98,7 @@ namespace RacerGame
                     production = null;
                 }
                 else
-                    production.Entity.ScaleFactor = MathHelper.Lerp(1, 0, Over / production.ProductionTime);
+                    production.Entity.ScaleFactor = MathHelper.Lerp(1, 0, remaining / production.ProductionTime);
             }
 
             if (productionQueue.Count > 0 && production == null)
