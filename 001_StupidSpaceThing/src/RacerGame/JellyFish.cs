@@ -44,10 +44,10 @@ namespace RacerGame
                 // per firing frame.
                 for (int i = 0; i < 10; i++)
                 {
-                    Vector3 t = new Vector3((float)Math.Sin(rotation), 0, (float)Math.Cos(rotation));
-                    Vector3 pos = t * ((ColCircle)Entity.ColObject).Radius * 0.8f;
+                    Vector3 direction = new Vector3((float)Math.Sin(rotation), 0, (float)Math.Cos(rotation));
+                    Vector3 pos = direction * ((ColCircle)Entity.ColObject).Radius * 0.8f;
                     for (int j = 0; j < 6; j++)
-                        Bullets.Fire(new Bullet(Faction.Color, this, t, pos, gameTime, true));
+                        Bullets.Fire(new Bullet(Faction.Color, this, direction, pos, gameTime, true));
                     rotation += (float)Math.PI * 2 / 10f;
                 }
 
