@@ -62,9 +62,9 @@ namespace RacerGame
                         newForce.Normalize();
                         // Each component of the aim moves at most 0.01 per update toward the
                         // predicted direction. The clamped vector is not normalized again.
-                        Vector2 inverseForce = new Vector2(MathHelper.Clamp(newForce.X, lastForce.X - turnSpeed, lastForce.X + turnSpeed), MathHelper.Clamp(newForce.Y, lastForce.Y - turnSpeed, lastForce.Y + turnSpeed));
-                        Vector3 inverseDir = new Vector3(inverseForce.X, 0, inverseForce.Y);
-                        newPos = Position + inverseDir;
+                        Vector2 force = new Vector2(MathHelper.Clamp(newForce.X, lastForce.X - turnSpeed, lastForce.X + turnSpeed), MathHelper.Clamp(newForce.Y, lastForce.Y - turnSpeed, lastForce.Y + turnSpeed));
+                        Vector3 direction = new Vector3(force.X, 0, force.Y);
+                        newPos = Position + direction;
 
                         Entity.RotateTowards(newPos);
 
@@ -77,11 +77,11 @@ namespace RacerGame
                                 // from the last aim is under 0.3 on both axes.
                                 for (int i = 0; i < 8; i++)
                                 {
-                                    Vector2 res = lastForce - newForce;
-                                    if (Math.Abs(res.X) < shootWithin && Math.Abs(res.Y) < shootWithin)
+                                    Vector2 difference = lastForce - newForce;
+                                    if (Math.Abs(difference.X) < shootWithin && Math.Abs(difference.Y) < shootWithin)
                                     {
                                         RacerGame.PlayCue("explode", RacerGame.Listener, AudioEmitter);
-                                        Bullets.Fire(Faction.Color, this, inverseDir, 1.4f, gameTime);
+                                        Bullets.Fire(Faction.Color, this, direction, 1.4f, gameTime);
                                         lastShot++;
                                     }
                                 }
@@ -93,7 +93,7 @@ namespace RacerGame
                             if (lastShot > cooldownTime)
                                 lastShot = 0;
                         }
-                        lastForce = inverseForce;
+                        lastForce = force;
                     }
                 }
                 // Picks a new nearest target every update, so the current Target is always
