@@ -167,26 +167,26 @@ namespace RacerGame
                     ApplyForce(Vector2.Normalize(Target.Position2D - Position2D) * 100, false);
                     Entity.ColObject.UpdateEntityPosition();
                 }
-                FactionEntity t = null;
-                float td = Single.MaxValue;
-                foreach (Faction of in Faction.Factions)
+                FactionEntity closest = null;
+                float closestDistance = Single.MaxValue;
+                foreach (Faction otherFaction in Faction.Factions)
                 {
-                    if (of != this.Faction && of != Faction.None)
+                    if (otherFaction != this.Faction && otherFaction != Faction.None)
                     {
-                        foreach (FactionEntity ofe in of.FactionEntities)
+                        foreach (FactionEntity otherEntity in otherFaction.FactionEntities)
                         {
-                            float d = Vector3.Distance(Position, ofe.Position);
-                            // The closest entity of any other real faction becomes the target; t
+                            float d = Vector3.Distance(Position, otherEntity.Position);
+                            // The closest entity of any other real faction becomes the target; closest
                             // stays null if there are none.
-                            if (t == null || d < td)
+                            if (closest == null || d < closestDistance)
                             {
-                                t = ofe;
-                                td = d;
+                                closest = otherEntity;
+                                closestDistance = d;
                             }
                         }
                     }
                 }
-                Target = t;
+                Target = closest;
             }
             base.Update(gameTime);
         }
