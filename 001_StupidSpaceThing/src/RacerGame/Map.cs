@@ -225,11 +225,11 @@ namespace RacerGame {
                     // 2.9 - 5 = -2.1, then clamped up to Limit.
                     float s = (float)Math.Pow(Math.Abs(ix - fx) + Math.Abs(iy - fy), 2);
                     if (s < 1) s = 1;
-                    float newe = (-payload.Force / s) + Map.MidHeight;
+                    float target = (-payload.Force / s) + Map.MidHeight;
                     // A blast only ever lowers a cell's target, so overlapping blasts keep the
                     // deepest value and never raise terrain.
-                    if (newe < cells[ix, iy].Direction) {
-                      cells[ix, iy].Direction = newe;
+                    if (target < cells[ix, iy].Direction) {
+                      cells[ix, iy].Direction = target;
                       if (cells[ix, iy].Direction < payload.Limit) {
                         cells[ix, iy].Direction = payload.Limit;
                       }
