@@ -332,10 +332,10 @@ namespace RacerGame
                 {
                     // As below, the next node is read first: a craft whose colour change comes due
                     // moves itself to another faction's list.
-                    for (LinkedListNode<FactionEntity> n2 = f.FactionEntities.First, nn; n2 != null; n2 = nn)
+                    for (LinkedListNode<FactionEntity> node = f.FactionEntities.First, next; node != null; node = next)
                     {
-                        nn = n2.Next;
-                        n2.Value.Update(gameTime);
+                        next = node.Next;
+                        node.Value.Update(gameTime);
                     }
                     foreach (DataTrain t in f.DataTrains)
                     {
@@ -418,10 +418,10 @@ namespace RacerGame
             {
                 // The next node is read before Update because an entity's update can remove it
                 // from the list.
-                for (LinkedListNode<FactionEntity> n2 = f.FactionEntities.First, nn; n2 != null; n2 = nn)
+                for (LinkedListNode<FactionEntity> node = f.FactionEntities.First, next; node != null; node = next)
                 {
-                    nn = n2.Next;
-                    n2.Value.Update(gameTime);
+                    next = node.Next;
+                    node.Value.Update(gameTime);
                 }
                 foreach (DataTrain t in f.DataTrains)
                 {
