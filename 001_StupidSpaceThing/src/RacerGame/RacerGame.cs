@@ -491,28 +491,28 @@ namespace RacerGame
             }
             Bullets.Draw(camera);
 
-            List<PlayerEntity> a = new List<PlayerEntity>();
+            List<PlayerEntity> playerEntities = new List<PlayerEntity>();
             foreach (KeyValuePair<PlayerIndex, Player> p in Players)
             {
-                a.Add((PlayerEntity)p.Value.Entity);
+                playerEntities.Add((PlayerEntity)p.Value.Entity);
             }
             // Sorted by descending Z so the farther life quads are drawn first and nearer ones
             // overlap them.
-            a.Sort(delegate(PlayerEntity e1, PlayerEntity e2)
+            playerEntities.Sort(delegate(PlayerEntity e1, PlayerEntity e2)
             {
                 if (e1.Position.Z < e2.Position.Z) return 1;
                 else if (e1.Position.Z == e2.Position.Z) return 0;
                 else return -1;
             });
-            foreach (PlayerEntity e in a)
+            foreach (PlayerEntity e in playerEntities)
             {
                 e.LifeQuad.Draw(camera);
             }
 
-            int fc = 0;
+            int entityCount = 0;
             foreach (Faction f in Faction.Factions)
             {
-                fc += f.FactionEntities.Count;
+                entityCount += f.FactionEntities.Count;
             }
 
             spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.SaveState);
