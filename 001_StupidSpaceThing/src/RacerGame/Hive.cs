@@ -78,18 +78,18 @@ namespace RacerGame
                             // Green to the left and Yellow to the right.
                             List<Vector3> list = new List<Vector3>();
                             list.Add(production.Position + new Vector3(0, 0, -7));
-                            list.Add(new Vector3(production.Position.X, 5.6f, production.Position.Z - 7));
+                            list.Add(new Vector3(production.Position.X, Map.MaxHeight, production.Position.Z - 7));
                             // Fully qualified so it names RacerGame's Faction type and not the
                             // inherited Faction property.
                             if (Faction == global::RacerGame.Faction.Green)
                             {
-                                list.Add(new Vector3(production.Position.X - 7, 5.6f, production.Position.Z - 7));
-                                list.Add(new Vector3(production.Position.X - 7, 5.6f, production.Position.Z + 15));
+                                list.Add(new Vector3(production.Position.X - 7, Map.MaxHeight, production.Position.Z - 7));
+                                list.Add(new Vector3(production.Position.X - 7, Map.MaxHeight, production.Position.Z + 15));
                             }
                             else if (Faction == global::RacerGame.Faction.Yellow)
                             {
-                                list.Add(new Vector3(production.Position.X + 17, 5.6f, production.Position.Z - 7));
-                                list.Add(new Vector3(production.Position.X + 17, 5.6f, production.Position.Z + 15));
+                                list.Add(new Vector3(production.Position.X + 17, Map.MaxHeight, production.Position.Z - 7));
+                                list.Add(new Vector3(production.Position.X + 17, Map.MaxHeight, production.Position.Z + 15));
                             }
                             PathMover.Add(production, list.ToArray());
                         }
