@@ -104,16 +104,14 @@ namespace RacerGame
             int i = 0;
             foreach (float xRot in xRotations)
             {
-                float part = xRot;
-                totalX += part * (xRotations.Count - i);
+                totalX += xRot * (xRotations.Count - i);
                 i++;
                 totalPart += i;
             }
             i = 0;
             foreach (float yRot in yRotations)
             {
-                float part = yRot;
-                totalY += part * (yRotations.Count - i);
+                totalY += yRot * (yRotations.Count - i);
                 i++;
             }
 
