@@ -365,7 +365,7 @@ namespace RacerGame {
       public float Direction = Map.MidHeight;
       public Cell[] Neighbors;
 
-      public int ManhattenDistance(Cell other) {
+      public int ManhattanDistance(Cell other) {
         return Math.Abs(X - other.X) + Math.Abs(Z - other.Z);
       }
 
