@@ -39,7 +39,7 @@ namespace RacerGame
                 return new Vector3(direction.X, 0, direction.Y);
             }
 
-            float speed = 1;
+            float speed = Bullet.Speed;
             Vector2 targetPosition = target.Position2D;
             Vector2 ownerPosition = owner.Position2D;
             Vector2 D = targetPosition - ownerPosition;
@@ -187,15 +187,15 @@ namespace RacerGame
 
             // Sized for five vertices per bullet but only three are filled, so the trailing
             // vertices keep default position and color and are drawn too.
-            VertexPositionColor[] vertices = new VertexPositionColor[bullets.Count*1*5];
+            VertexPositionColor[] vertices = new VertexPositionColor[bullets.Count*5];
             int start = 0;
             foreach (var bullet in bullets)
             {
-                Vector4 vector4 = bullet.Color.ToVector4();
+                Vector4 colorVector = bullet.Color.ToVector4();
                 // Alpha carries the fade intensity, so a dying bullet dims under the additive
                 // blend.
-                vector4.W = bullet.Intensity;
-                Color color = new Color(vector4);
+                colorVector.W = bullet.Intensity;
+                Color color = new Color(colorVector);
                 vertices[start].Position = bullet.Position + 0.5f * bullet.Direction;
                 vertices[start].Color = color;
                 vertices[start+1].Position = bullet.Position - 0.5f * bullet.Direction;

@@ -58,7 +58,7 @@ namespace RacerGame
 
             // Aspect ratio and projection are fixed here, so a later viewport resize does not
             // change them.
-            aspectRatio = (float)device.Viewport.Width / (float)device.Viewport.Height;
+            aspectRatio = (float)device.Viewport.Width / device.Viewport.Height;
             nearPlane = 0.01f;
             farPlane = 250;
             fieldOfView = 45f;
@@ -104,16 +104,14 @@ namespace RacerGame
             int i = 0;
             foreach (float xRot in xRotations)
             {
-                float part = xRot;
-                totalX += part * (xRotations.Count - i);
+                totalX += xRot * (xRotations.Count - i);
                 i++;
                 totalPart += i;
             }
             i = 0;
             foreach (float yRot in yRotations)
             {
-                float part = yRot;
-                totalY += part * (yRotations.Count - i);
+                totalY += yRot * (yRotations.Count - i);
                 i++;
             }
 

@@ -62,12 +62,12 @@ namespace RacerGame
         {
             if (production != null)
             {
-                // Over is the time left in milliseconds; for example, with 6000 total and 1500
+                // remaining is the time left in milliseconds; for example, with 6000 total and 1500
                 // left, the scale is 0.75.
-                float Over = (float)(productionStart + production.ProductionTime - gameTime.TotalRealGameTime.TotalMilliseconds);
+                float remaining = (float)(productionStart + production.ProductionTime - gameTime.TotalRealGameTime.TotalMilliseconds);
                 // An entity killed during production ends its slot at once, without a refund or a
                 // path.
-                if (Over <= 0 || production.Entity.Dead)
+                if (remaining <= 0 || production.Entity.Dead)
                 {
                     if (!production.Entity.Dead)
                     {
@@ -78,18 +78,18 @@ namespace RacerGame
                             // Green to the left and Yellow to the right.
                             List<Vector3> list = new List<Vector3>();
                             list.Add(production.Position + new Vector3(0, 0, -7));
-                            list.Add(new Vector3(production.Position.X, 5.6f, production.Position.Z - 7));
+                            list.Add(new Vector3(production.Position.X, Map.MaxHeight, production.Position.Z - 7));
                             // Fully qualified so it names RacerGame's Faction type and not the
                             // inherited Faction property.
                             if (Faction == global::RacerGame.Faction.Green)
                             {
-                                list.Add(new Vector3(production.Position.X - 7, 5.6f, production.Position.Z - 7));
-                                list.Add(new Vector3(production.Position.X - 7, 5.6f, production.Position.Z + 15));
+                                list.Add(new Vector3(production.Position.X - 7, Map.MaxHeight, production.Position.Z - 7));
+                                list.Add(new Vector3(production.Position.X - 7, Map.MaxHeight, production.Position.Z + 15));
                             }
                             else if (Faction == global::RacerGame.Faction.Yellow)
                             {
-                                list.Add(new Vector3(production.Position.X + 17, 5.6f, production.Position.Z - 7));
-                                list.Add(new Vector3(production.Position.X + 17, 5.6f, production.Position.Z + 15));
+                                list.Add(new Vector3(production.Position.X + 17, Map.MaxHeight, production.Position.Z - 7));
+                                list.Add(new Vector3(production.Position.X + 17, Map.MaxHeight, production.Position.Z + 15));
                             }
                             PathMover.Add(production, list.ToArray());
                         }
@@ -98,7 +98,7 @@ namespace RacerGame
                     production = null;
                 }
                 else
-                    production.Entity.ScaleFactor = MathHelper.Lerp(1, 0, Over / production.ProductionTime);
+                    production.Entity.ScaleFactor = MathHelper.Lerp(1, 0, remaining / production.ProductionTime);
             }
 
             if (productionQueue.Count > 0 && production == null)

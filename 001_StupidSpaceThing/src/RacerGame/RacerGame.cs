@@ -169,7 +169,7 @@ namespace RacerGame
             // Players are spaced 10 units apart and centred on the map's middle column; with 3
             // pads, sep is 10 and x is 10, so the offsets from centre are +10, 0, -10.
             float sep = 10;
-            float x = (float)10 * (padsConnected - 1) / (float)2;
+            float x = 10f * (padsConnected - 1) / 2;
             foreach (PlayerIndex pi in RealInput.GamePadIndices)
             {
                 
@@ -332,10 +332,10 @@ namespace RacerGame
                 {
                     // As below, the next node is read first: a craft whose colour change comes due
                     // moves itself to another faction's list.
-                    for (LinkedListNode<FactionEntity> n2 = f.FactionEntities.First, nn; n2 != null; n2 = nn)
+                    for (LinkedListNode<FactionEntity> node = f.FactionEntities.First, next; node != null; node = next)
                     {
-                        nn = n2.Next;
-                        n2.Value.Update(gameTime);
+                        next = node.Next;
+                        node.Value.Update(gameTime);
                     }
                     foreach (DataTrain t in f.DataTrains)
                     {
@@ -360,7 +360,7 @@ namespace RacerGame
                 // X is negated so stick-left moves left under the camera orientation used here.
                 v.X = -v.X;
                 p.Value.ApplyChainedForce(v, true);
-                if (gps.ThumbSticks.Right.X != 0 || gps.ThumbSticks.Right.Y != 0) Bullets.Fire(Color.White, (FactionEntity)p.Value, new Vector3(-gps.ThumbSticks.Right.X, 0, gps.ThumbSticks.Right.Y), 0, gameTime);
+                if (gps.ThumbSticks.Right.X != 0 || gps.ThumbSticks.Right.Y != 0) Bullets.Fire(Color.White, p.Value, new Vector3(-gps.ThumbSticks.Right.X, 0, gps.ThumbSticks.Right.Y), 0, gameTime);
                 switch (p.Key)
                 {
                     default:
@@ -379,7 +379,7 @@ namespace RacerGame
 
             // Elapsed time is taken from Milliseconds, so only the sub-second part of the frame
             // time reaches the simulator, in seconds.
-            Simulator.Update((float)gameTime.ElapsedGameTime.Milliseconds * 0.001f);
+            Simulator.Update(gameTime.ElapsedGameTime.Milliseconds * 0.001f);
 
             PathMover.Update(gameTime);
 
@@ -418,10 +418,10 @@ namespace RacerGame
             {
                 // The next node is read before Update because an entity's update can remove it
                 // from the list.
-                for (LinkedListNode<FactionEntity> n2 = f.FactionEntities.First, nn; n2 != null; n2 = nn)
+                for (LinkedListNode<FactionEntity> node = f.FactionEntities.First, next; node != null; node = next)
                 {
-                    nn = n2.Next;
-                    n2.Value.Update(gameTime);
+                    next = node.Next;
+                    node.Value.Update(gameTime);
                 }
                 foreach (DataTrain t in f.DataTrains)
                 {
@@ -491,28 +491,28 @@ namespace RacerGame
             }
             Bullets.Draw(camera);
 
-            List<PlayerEntity> a = new List<PlayerEntity>();
+            List<PlayerEntity> playerEntities = new List<PlayerEntity>();
             foreach (KeyValuePair<PlayerIndex, Player> p in Players)
             {
-                a.Add((PlayerEntity)p.Value.Entity);
+                playerEntities.Add((PlayerEntity)p.Value.Entity);
             }
             // Sorted by descending Z so the farther life quads are drawn first and nearer ones
             // overlap them.
-            a.Sort(delegate(PlayerEntity e1, PlayerEntity e2)
+            playerEntities.Sort(delegate(PlayerEntity e1, PlayerEntity e2)
             {
                 if (e1.Position.Z < e2.Position.Z) return 1;
                 else if (e1.Position.Z == e2.Position.Z) return 0;
                 else return -1;
             });
-            foreach (PlayerEntity e in a)
+            foreach (PlayerEntity e in playerEntities)
             {
                 e.LifeQuad.Draw(camera);
             }
 
-            int fc = 0;
+            int entityCount = 0;
             foreach (Faction f in Faction.Factions)
             {
-                fc += f.FactionEntities.Count;
+                entityCount += f.FactionEntities.Count;
             }
 
             spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.SaveState);
