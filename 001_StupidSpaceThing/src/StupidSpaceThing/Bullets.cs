@@ -155,14 +155,14 @@ namespace StupidSpaceThing
             // example a=-0.75, b=0, c=4 gives t≈2.31.
             float t = (float)(-b - Math.Sqrt((b * b) - 4 * a * c)) / (2 * a);
 
-            Vector2 shootDirection = new Vector2(oppPos.X + (ovx) * t, oppPos.Y + (ovy) * t);
+            Vector2 aimPoint = new Vector2(oppPos.X + (ovx) * t, oppPos.Y + (ovy) * t);
 
-            float t2 = (float)Math.Atan2(shootDirection.Y - pos.Y, shootDirection.X - pos.X); // Angle from us to the point we should be shooting at
+            float aimAngle = (float)Math.Atan2(aimPoint.Y - pos.Y, aimPoint.X - pos.X); // Angle from us to the point we should be shooting at
 
-            float SVx = (float)(Math.Cos(t2)) * v; // x-component of our velocity
-            float SVy = (float)(Math.Sin(t2)) * v; // y-component of our velocity
+            float shotVelocityX = (float)(Math.Cos(aimAngle)) * v; // x-component of our velocity
+            float shotVelocityY = (float)(Math.Sin(aimAngle)) * v; // y-component of our velocity
             // Returns a unit-length direction in the X-Z plane, not a position.
-            return new Vector3(SVx, 0, SVy);
+            return new Vector3(shotVelocityX, 0, shotVelocityY);
         }
         public static void Fire(Color color, FactionEntity owner, Vector3 direction, float yModifier, RealGameTime gameTime)
         {
