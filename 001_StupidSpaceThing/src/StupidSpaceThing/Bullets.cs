@@ -121,7 +121,7 @@ namespace StupidSpaceThing
                 return new Vector3(direction.X, 0, direction.Y);
             }
             // The bullet speed is taken as one unit per step, matching Bullet.Speed.
-            float v = 1;
+            float v = Bullet.Speed;
 
             Vector2 oppPos = target.Position2D;
             Vector2 pos = owner.Position2D;
