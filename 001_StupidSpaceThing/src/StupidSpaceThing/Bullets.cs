@@ -339,15 +339,13 @@ namespace StupidSpaceThing
 
             // A point list draws one primitive per point, so all count points are drawn, three for
             // each bullet.
-            int single = count;
-
-            if (single > 0)
+            if (count > 0)
             {
                 effect.Begin();
                 foreach (EffectPass p in effect.CurrentTechnique.Passes)
                 {
                     p.Begin();
-                    device.DrawUserPrimitives(PrimitiveType.PointList, spriteArray, 0, single);
+                    device.DrawUserPrimitives(PrimitiveType.PointList, spriteArray, 0, count);
                     p.End();
                 }
                 effect.End();
