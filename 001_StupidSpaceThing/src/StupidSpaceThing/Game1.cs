@@ -114,7 +114,7 @@ namespace StupidSpaceThing
             CurMap.LoadEffect(Content.Load<Effect>("Effects/QuadWireframe"));
 
             CurSubSurface = new SubSurface(CurMap);
-            CurSubSurface.Height = 0f - 5.1f;
+            CurSubSurface.Height = -5.1f;
             
             initEffects();
 
@@ -667,7 +667,7 @@ namespace StupidSpaceThing
                     0,
                     (float)Math.Cos(camera.Yaw) * cameraVelocity));
 
-                camera.RotateSmooth(0f - gp2.ThumbSticks.Right.X / 80f, 0f - gp2.ThumbSticks.Right.Y / 80f);
+                camera.RotateSmooth(-gp2.ThumbSticks.Right.X / 80f, -gp2.ThumbSticks.Right.Y / 80f);
             }
             #endregion
 
