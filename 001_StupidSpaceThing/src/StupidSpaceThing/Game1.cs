@@ -509,17 +509,17 @@ namespace StupidSpaceThing
             foreach (var fac in Faction.Factions)
             {
                 LinkedListNode<FactionEntity>
-                    bnd,
+                    next,
                     ent = fac.FactionEntities.First;
 
                 // The next node is taken before Update runs, because updating an entity may remove
                 // its node from the list.
                 while (ent != null)
                 {
-                    bnd = ent.Next;
+                    next = ent.Next;
                     ent.Value.Update(gameTime);
                     ent.Value.Entity.UpdateLifeDraw();
-                    ent = bnd;
+                    ent = next;
                 }
 
                 foreach (DataTrain tra in fac.DataTrains)
