@@ -40,9 +40,9 @@ namespace StupidSpaceThing
             int leftMargin = 50, upperMargin = 30;
 
             // Whole seconds are truncated. For example, 65999 ms shows as "1:05".
-            int remainintTotalSec = (int)(remaining / 1000);
-            int minutes = (remainintTotalSec / 60);
-            int seconds = remainintTotalSec % 60;
+            int remainingTotalSec = (int)(remaining / 1000);
+            int minutes = (remainingTotalSec / 60);
+            int seconds = remainingTotalSec % 60;
 
             spriteBatch.DrawString(font,
                 text + " " + minutes + ":" + seconds.ToString().PadLeft(2, '0'),
