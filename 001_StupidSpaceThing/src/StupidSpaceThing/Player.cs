@@ -116,7 +116,7 @@ namespace StupidSpaceThing
             }
         }
 
-        static GuideCallback m;
+        static GuideCallback resetCallback;
 
         public override void Update(RealGameTime gameTime)
         {
@@ -150,10 +150,10 @@ namespace StupidSpaceThing
                 float scale = 1f;
                 Color color = Color.White;
                 double visibilityTime = 4000;
-                if (m == null)
-                    m = new GuideCallback(()=> { Game1.Game.Reset(); });
+                if (resetCallback == null)
+                    resetCallback = new GuideCallback(()=> { Game1.Game.Reset(); });
 
-                GuideSystem.ShowPriority(new TextGuide(line, font, align, scale, color, visibilityTime, m));
+                GuideSystem.ShowPriority(new TextGuide(line, font, align, scale, color, visibilityTime, resetCallback));
 
 
                 this.Entity.ScaleFactor = 100000f;
