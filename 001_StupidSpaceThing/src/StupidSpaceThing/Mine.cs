@@ -54,7 +54,7 @@ namespace StupidSpaceThing
                                 // Next(0, 255) excludes 255, so channels range 0 to 254.
                                 Color color = new Color((byte)MenuSystem.TopMenu.Rand.Next(0, 255),
                                                         (byte)MenuSystem.TopMenu.Rand.Next(0, 255),
-                                                        (byte)MenuSystem.TopMenu.Rand.Next(0, 255), (byte)100);
+                                                        (byte)MenuSystem.TopMenu.Rand.Next(0, 255), 100);
 
                                 Bullets.Fire(Bullets.GetBullet(color, this, aim, this.Position.Y, gameTime, false));
                             }
@@ -91,7 +91,7 @@ namespace StupidSpaceThing
 										// Damage 700 * DamageMultiplier fades to 0 at distance^0.8
 										// = 14 * RangeMultiplier, about 27 units with multiplier
 										// 1.
-										float damage = MathHelper.Lerp((float)700 * this.DamageMultiplier, 0f, (float)Math.Pow(distance, 0.8f) / ((float)14 * this.RangeMultiplier));
+										float damage = MathHelper.Lerp(700 * this.DamageMultiplier, 0f, (float)Math.Pow(distance, 0.8f) / (14 * this.RangeMultiplier));
                                         if (damage > 0)
                                         {
                                             enemy.Entity.ApplyDamage(damage, this);
