@@ -68,7 +68,7 @@ namespace StupidSpaceThing
                     byte c = (byte)(255 * Math.Exp(-distance / center2));
                     // Colour stays white and only alpha carries the falloff, so the tint passed to
                     // Draw sets the final colour.
-                    gaussData[x + (y * textureSize)] = new Color((byte)255, (byte)255, (byte)255, c);
+                    gaussData[x + (y * textureSize)] = new Color(255, 255, 255, c);
                 }
             }
             Gauss.SetData(gaussData);
@@ -94,10 +94,10 @@ namespace StupidSpaceThing
                     // ring roughly 16 pixels wide. Inside the ring it is 255 + 0 - 255 = 0, and
                     // outside it is 0 + 255 - 255 = 0.
                     byte outline = (byte)(MathHelper.SmoothStep(0,255,distance - circleTextureSize / 2 + 17));
-                    xp[x + y * circleTextureSize] = new Color((byte)255, (byte)255, (byte)255, filled);
+                    xp[x + y * circleTextureSize] = new Color(255, 255, 255, filled);
                     // Byte arithmetic wraps in this unchecked context, but by the ramps above the
                     // sum stays within 0..255.
-                    yp[x + y * circleTextureSize] = new Color((byte)255, (byte)255, (byte)255, (byte)(filled + outline - 255));
+                    yp[x + y * circleTextureSize] = new Color(255, 255, 255, (byte)(filled + outline - 255));
                 }
             }
             FilledCircle.SetData(xp);
@@ -125,7 +125,7 @@ namespace StupidSpaceThing
             {
                 throw new Exception("opacity must be between 0 and 1");
             }
-            spriteBatch.Draw(texture, new Vector2(0, 0), new Color((byte)255, (byte)255, (byte)255, (byte)(255 * opacity)));
+            spriteBatch.Draw(texture, new Vector2(0, 0), new Color(255, 255, 255, (byte)(255 * opacity)));
 
         }
 
@@ -277,7 +277,7 @@ namespace StupidSpaceThing
                 for (int i = 0; i < numberOfSpots; i++)
                 {
                     spotList[i] = new Spot(
-                        new Vector2((float)r.Next(width), (float)r.Next(height)),
+                        new Vector2(r.Next(width), r.Next(height)),
                         new Vector2((float)(r.NextDouble() * 2) - 1, (float)(r.NextDouble() * 2) - 1),
                         r.NextDouble() > (1.0 / 3.0d) ? (r.NextDouble() > 0.5d ? Color.Red : Color.Blue) : Color.Lime
                         );
