@@ -75,8 +75,8 @@ namespace StupidSpaceThing
 
             FilledCircle = new Texture2D(device, circleTextureSize, circleTextureSize, 1, TextureUsage.AutoGenerateMipMap, SurfaceFormat.Color);
             Circle = new Texture2D(device, circleTextureSize, circleTextureSize, 1, TextureUsage.AutoGenerateMipMap, SurfaceFormat.Color);
-            Color[] xp = new Color[circleTextureSize * circleTextureSize];
-            Color[] yp = new Color[circleTextureSize * circleTextureSize];
+            Color[] filledCircleData = new Color[circleTextureSize * circleTextureSize];
+            Color[] circleData = new Color[circleTextureSize * circleTextureSize];
             gaussCenter = new Vector2(circleTextureSize / 2, circleTextureSize / 2);
 
 
@@ -94,14 +94,14 @@ namespace StupidSpaceThing
                     // ring roughly 16 pixels wide. Inside the ring it is 255 + 0 - 255 = 0, and
                     // outside it is 0 + 255 - 255 = 0.
                     byte outline = (byte)(MathHelper.SmoothStep(0,255,distance - circleTextureSize / 2 + 17));
-                    xp[x + y * circleTextureSize] = new Color(255, 255, 255, filled);
+                    filledCircleData[x + y * circleTextureSize] = new Color(255, 255, 255, filled);
                     // Byte arithmetic wraps in this unchecked context, but by the ramps above the
                     // sum stays within 0..255.
-                    yp[x + y * circleTextureSize] = new Color(255, 255, 255, (byte)(filled + outline - 255));
+                    circleData[x + y * circleTextureSize] = new Color(255, 255, 255, (byte)(filled + outline - 255));
                 }
             }
-            FilledCircle.SetData(xp);
-            Circle.SetData(yp);
+            FilledCircle.SetData(filledCircleData);
+            Circle.SetData(circleData);
         }
 
         /// <summary>
