@@ -29,9 +29,9 @@ namespace StupidSpaceThing
             if (MenuSystem.TopMenu.GameRunning)
             {
                 colObject = new ColCircle(this, 5, radius);
-                ((ColCircle)colObject).Geom.RestitutionCoefficient = 0.7f;
-                ((ColCircle)colObject).Geom.FrictionCoefficient = 0.2f;
-                ((ColCircle)colObject).Body.LinearDragCoefficient = 6;
+                colObject.Geom.RestitutionCoefficient = 0.7f;
+                colObject.Geom.FrictionCoefficient = 0.2f;
+                colObject.Body.LinearDragCoefficient = 6;
             }
         }
 
