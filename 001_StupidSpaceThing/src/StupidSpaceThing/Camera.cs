@@ -88,8 +88,7 @@ namespace StupidSpaceThing
             int count = 0, rac = 0;
             foreach (var xspeed in xRotations)
             {
-                float speed = (float)xspeed;
-                xs += speed * (xRotations.Count - rac);
+                xs += xspeed * (xRotations.Count - rac);
                 rac++;
                 // count is computed only in the x loop and reused for y, since both lists always
                 // have the same length.
@@ -98,8 +97,7 @@ namespace StupidSpaceThing
             rac = 0;
             foreach (var yspeed in yRotations)
             {
-                float speed = (float)yspeed;
-                ys += speed * (yRotations.Count - rac);
+                ys += yspeed * (yRotations.Count - rac);
                 rac++;
             }
             var xavg = xs / count;
