@@ -85,20 +85,20 @@ namespace StupidSpaceThing
                 yRotations.RemoveLast();
             }
             float xs = 0, ys = 0;
-            int count = 0, rac = 0;
+            int count = 0, i = 0;
             foreach (var xspeed in xRotations)
             {
-                xs += xspeed * (xRotations.Count - rac);
-                rac++;
+                xs += xspeed * (xRotations.Count - i);
+                i++;
                 // count is computed only in the x loop and reused for y, since both lists always
                 // have the same length.
-                count += rac;
+                count += i;
             }
-            rac = 0;
+            i = 0;
             foreach (var yspeed in yRotations)
             {
-                ys += yspeed * (yRotations.Count - rac);
-                rac++;
+                ys += yspeed * (yRotations.Count - i);
+                i++;
             }
             var xavg = xs / count;
             var yavg = ys / count;
