@@ -143,8 +143,7 @@ namespace StupidSpaceThing
 			for (int z = 0; z < Height; z++)
 				for (int x = 0; x < Width; x++)
 				{
-					float middleHeight = MidHeight;
-					cells[x, z] = new Cell(x, z, middleHeight, cellSize, Vertices, Indices, vertexOffset, indexOffset);
+					cells[x, z] = new Cell(x, z, MidHeight, cellSize, Vertices, Indices, vertexOffset, indexOffset);
 
 					vertexOffset += 4;
 					indexOffset += 6;
