@@ -504,10 +504,10 @@ namespace StupidSpaceThing
 				h = tmp;
 			}
 
-			bool ystep = false;
+			bool reversed = false;
 			if (x0 > x1)
 			{
-				ystep = true;
+				reversed = true;
 				tmp = x0;
 				x0 = x1;
 				x1 = tmp;
@@ -522,13 +522,13 @@ namespace StupidSpaceThing
 
 			int error = -dx / 2;
 
-			int ystep2;
+			int ystep;
 			if (y0 < y1)
-				ystep2 = step;
+				ystep = step;
 			else
-				ystep2 = -1 * step;
+				ystep = -1 * step;
 
-			if (!ystep)
+			if (!reversed)
 			{
 				int y = y0;
 				for (int x = x0; x <= x1 && x < w; x += step)
@@ -552,7 +552,7 @@ namespace StupidSpaceThing
 					error += dy;
 					if (error > 0)
 					{
-						y += ystep2;
+						y += ystep;
 						error -= dx;
 					}
 				}
@@ -579,7 +579,7 @@ namespace StupidSpaceThing
 					error += dy;
 					if (error > 0)
 					{
-						y -= ystep2;
+						y -= ystep;
 						error -= dx;
 					}
 				}
