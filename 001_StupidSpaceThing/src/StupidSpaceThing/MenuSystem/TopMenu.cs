@@ -468,13 +468,13 @@ namespace StupidSpaceThing.MenuSystem
                     // Mines are kept by rebuilding the list: only those with RemoveFromTopMenu
                     // under 20 survive, so the list is never changed while it is being looped
                     // over.
-                    List<Mine> removeMines = new List<Mine>();
+                    List<Mine> keptMines = new List<Mine>();
                     foreach (Mine mine in mines)
                     {
                         mine.Update(realGameTime);
                         if (mine.RemoveFromTopMenu < 20)
                         {
-                            removeMines.Add(mine);
+                            keptMines.Add(mine);
                         }
                         // Mines fall 0.6 units per drawn frame; this movement lives in Draw.
                         mine.Position += new Vector3(0, -0.6f, 0);
@@ -485,7 +485,7 @@ namespace StupidSpaceThing.MenuSystem
                             ShaderSystem.Draw(mesh);
                         }
                     }
-                    mines = removeMines;
+                    mines = keptMines;
                 }
                 Bullets.Draw(camera);
                 if (!controllerConnected)
