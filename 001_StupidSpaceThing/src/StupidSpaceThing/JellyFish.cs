@@ -47,12 +47,12 @@ namespace StupidSpaceThing
                     // rotation, with 6 bullets per direction, so 60 bullets per firing frame.
                     for (int i = 0; i < 10; i++)
                     {
-                        Vector3 t = new Vector3((float)Math.Sin(rotation), 0, (float)Math.Cos(rotation));
+                        Vector3 direction = new Vector3((float)Math.Sin(rotation), 0, (float)Math.Cos(rotation));
                         // Bullets start at 80% of the collision radius so they spawn inside the
                         // body's edge.
-                        Vector3 pos = t * ((ColCircle)Entity.ColObject).Radius * 0.8f;
+                        Vector3 pos = direction * ((ColCircle)Entity.ColObject).Radius * 0.8f;
                         for (int j = 0; j < 6; j++)
-                            Bullets.Fire(Bullets.GetBullet(Faction.Color, this, t, pos, gameTime, true));
+                            Bullets.Fire(Bullets.GetBullet(Faction.Color, this, direction, pos, gameTime, true));
                         rotation += (float)Math.PI * 2 / 10f;
                     }
 
