@@ -70,7 +70,7 @@ namespace StupidSpaceThing {
 			float dist = Vector3.Distance( level2_borderQuad.Position, Game1.Player.Position );
 			// Past 80 units the player is pulled back to 79.5 along the same bearing; the half
 			// unit inside stops the check firing again next frame.
-			if ( dist > 80 ) {
+			if ( dist > maxDist ) {
 				float dir = (float)Math.Atan2( level2_borderQuad.Position.Z - Game1.Player.Position.Z, level2_borderQuad.Position.X - Game1.Player.Position.X );
 				// The entity position, its matrix and the physics body are all updated and
 				// velocity zeroed, otherwise the body would push the player straight back out.
@@ -82,7 +82,7 @@ namespace StupidSpaceThing {
 		}
 		
 		/// <summary>
-		/// maxDist matches the literal 80 used above but the check does not read it.
+		/// The radius of the circle level2_Update keeps the player in.
 		/// </summary>
 		const int maxDist = 80;
 		
