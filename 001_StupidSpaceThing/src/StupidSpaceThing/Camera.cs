@@ -85,22 +85,20 @@ namespace StupidSpaceThing
                 yRotations.RemoveLast();
             }
             float xs = 0, ys = 0;
-            int count = 0, rac = 0;
+            int count = 0, i = 0;
             foreach (var xspeed in xRotations)
             {
-                float speed = (float)xspeed;
-                xs += speed * (xRotations.Count - rac);
-                rac++;
+                xs += xspeed * (xRotations.Count - i);
+                i++;
                 // count is computed only in the x loop and reused for y, since both lists always
                 // have the same length.
-                count += rac;
+                count += i;
             }
-            rac = 0;
+            i = 0;
             foreach (var yspeed in yRotations)
             {
-                float speed = (float)yspeed;
-                ys += speed * (yRotations.Count - rac);
-                rac++;
+                ys += yspeed * (yRotations.Count - i);
+                i++;
             }
             var xavg = xs / count;
             var yavg = ys / count;

@@ -114,7 +114,7 @@ namespace StupidSpaceThing
             CurMap.LoadEffect(Content.Load<Effect>("Effects/QuadWireframe"));
 
             CurSubSurface = new SubSurface(CurMap);
-            CurSubSurface.Height = 0f - 5.1f;
+            CurSubSurface.Height = -5.1f;
             
             initEffects();
 
@@ -509,17 +509,17 @@ namespace StupidSpaceThing
             foreach (var fac in Faction.Factions)
             {
                 LinkedListNode<FactionEntity>
-                    bnd,
+                    next,
                     ent = fac.FactionEntities.First;
 
                 // The next node is taken before Update runs, because updating an entity may remove
                 // its node from the list.
                 while (ent != null)
                 {
-                    bnd = ent.Next;
+                    next = ent.Next;
                     ent.Value.Update(gameTime);
                     ent.Value.Entity.UpdateLifeDraw();
-                    ent = bnd;
+                    ent = next;
                 }
 
                 foreach (DataTrain tra in fac.DataTrains)
@@ -667,7 +667,7 @@ namespace StupidSpaceThing
                     0,
                     (float)Math.Cos(camera.Yaw) * cameraVelocity));
 
-                camera.RotateSmooth(0f - gp2.ThumbSticks.Right.X / 80f, 0f - gp2.ThumbSticks.Right.Y / 80f);
+                camera.RotateSmooth(-gp2.ThumbSticks.Right.X / 80f, -gp2.ThumbSticks.Right.Y / 80f);
             }
             #endregion
 
