@@ -57,7 +57,7 @@ namespace StupidSpaceThing
             this.Width = width;
             this.Height = height;
             this.CellSize = cellSize;
-            this.HalfCellSize = (float)cellSize / 2f;
+            this.HalfCellSize = cellSize / 2f;
 
             // The X axis runs from high values on the left to 0 on the right, so "Left" corners
             // sit at Width*CellSize.
@@ -214,10 +214,10 @@ namespace StupidSpaceThing
                         // Converts the blast point to fractional cell coordinates measured from
                         // cell centres, so a hit at the centre of cell 3 with CellSize 10 (x = 35)
                         // gives startX 3.0.
-                        float startX = (float)(bomb.Position2D.X - HalfCellSize) / (float)CellSize;
-                        float startZ = (float)(bomb.Position2D.Y - HalfCellSize) / (float)CellSize;
-                        int iX = (int)Math.Floor((double)startX);
-                        int iZ = (int)Math.Floor((double)startZ);
+                        float startX = (bomb.Position2D.X - HalfCellSize) / CellSize;
+                        float startZ = (bomb.Position2D.Y - HalfCellSize) / CellSize;
+                        int iX = (int)Math.Floor(startX);
+                        int iZ = (int)Math.Floor(startZ);
 
                         // Radius of the affected square in cells: force 40 gives 8, and anything
                         // under 20 is raised to the minimum of 4.
@@ -295,8 +295,8 @@ namespace StupidSpaceThing
             float cellX = Position.X / CellSize;
             float cellZ = Position.Z / CellSize;
 
-            int cellIX = (int)Math.Floor((double)cellX);
-            int cellIZ = (int)Math.Floor((double)cellZ);
+            int cellIX = (int)Math.Floor(cellX);
+            int cellIZ = (int)Math.Floor(cellZ);
 
             if (cellIX < 0) cellIX = 0;
             if (cellIZ < 0) cellIZ = 0;
@@ -443,7 +443,7 @@ namespace StupidSpaceThing
                 swap = y0; y0 = y1; y1 = swap;
             }
             int delta_x = ((x1 - x0) * step);
-            int delta_y = (int)(Math.Abs(y1 - y0) * step);
+            int delta_y = (Math.Abs(y1 - y0) * step);
 
             // Standard Bresenham error term starting at half the major delta.
             int error = -delta_x / 2;
