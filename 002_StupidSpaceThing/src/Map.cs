@@ -76,14 +76,10 @@ namespace StupidSpaceThing
             Indices = new int[(Width * Height) * 6];
             PrimitiveCount = Indices.Length / 3;
 
-            Random random = new Random();
-
             int indiciesOffset = 0;
             int verticesOffset = 0;
 
             #region createCollisionLines
-            Vector3[] temp = new Vector3[8];
-
             float thickness = 4f;
             // A negative cushion puts the south and west walls 2 units outside the field, and
             // Math.Abs mirrors that for the north and east, so every wall's inner face lies at the
