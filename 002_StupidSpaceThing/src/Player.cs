@@ -49,8 +49,6 @@ namespace StupidSpaceThing
                 this.changeFaction.Add(this);
                 this.changeFaction = null;
             }
-            Color healthColor = new Color((byte)MathHelper.Lerp(0, 255, 1 - this.Entity.Life/100f),
-                (byte)MathHelper.Lerp(0, 255, this.Entity.Life / 100f), (byte)0);
             base.Update(gameTime);
         }
     }
