@@ -236,20 +236,19 @@ namespace StupidSpaceThing
                                 float pow = (float)Math.Pow(Math.Abs(x - startX) + Math.Abs(z - startZ), 2f);
                                 if (pow < 1) pow = 1;
 
-                                // Despite the name this is the target height; with force 40 at
-                                // distance 2, pow is 4 and the target is 2.9 - 10 = -7.1 before
-                                // the limit clamp.
-                                float distance = -bomb.Force / pow + MidHeight;
+                                // With force 40 at distance 2, pow is 4 and the target height is
+                                // 2.9 - 10 = -7.1 before the limit clamp.
+                                float targetHeight = -bomb.Force / pow + MidHeight;
                                 // Only deepens a cell, so an overlapping weaker blast never raises
                                 // a crater that is already deeper.
-                                if (distance < cells[x, z].Direction)
+                                if (targetHeight < cells[x, z].TargetHeight)
                                 {
-                                    cells[x, z].Direction = distance;
+                                    cells[x, z].TargetHeight = targetHeight;
                                     // The floor only applies when this blast lowered the target,
                                     // and it can never push a crater below the bomb's limit.
-                                    if (cells[x, z].Direction < bomb.Limit)
+                                    if (cells[x, z].TargetHeight < bomb.Limit)
                                     {
-                                        cells[x, z].Direction = bomb.Limit;
+                                        cells[x, z].TargetHeight = bomb.Limit;
                                     }
                                 }
                             }
@@ -561,33 +560,33 @@ namespace StupidSpaceThing
 
             Vector3[] tempVertices = new Vector3[8];
             bool inited = false;
-            public float Direction = Map.MidHeight;
+            public float TargetHeight = Map.MidHeight;
             public int AStarValue = -1;
             public void Flow()
             {
                 // Target height creeps back up by 0.15 per call to MidHeight, and the actual
                 // height chases the target by the same step, so a crater levels out over many Flow
                 // calls.
-                Direction += movement;
-                if (Direction > Map.MidHeight)
+                TargetHeight += movement;
+                if (TargetHeight > Map.MidHeight)
                 {
-                    Direction = Map.MidHeight;
+                    TargetHeight = Map.MidHeight;
                 }
 
-                if(Height < Direction)
+                if(Height < TargetHeight)
                 {
                     Height += movement;
-                    if (Height > Direction)
+                    if (Height > TargetHeight)
                     {
-                        Height = Direction;
+                        Height = TargetHeight;
                     }
                 }
                 else
                 {
                     Height -= movement;
-                    if (Height < Direction)
+                    if (Height < TargetHeight)
                     {
-                        Height = Direction;
+                        Height = TargetHeight;
                     }
                 }
 
