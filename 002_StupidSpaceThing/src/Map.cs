@@ -76,7 +76,7 @@ namespace StupidSpaceThing
             Indices = new int[(Width * Height) * 6];
             PrimitiveCount = Indices.Length / 3;
 
-            int indiciesOffset = 0;
+            int indicesOffset = 0;
             int verticesOffset = 0;
 
             #region createCollisionLines
@@ -127,11 +127,11 @@ namespace StupidSpaceThing
                 for (int x = 0; x < Width; x++)
                 {
                     float cellHeight = MidHeight;
-                    cells[x, z] = new Cell(x, z, cellHeight, cellSize, Vertices, Indices, verticesOffset, indiciesOffset);
+                    cells[x, z] = new Cell(x, z, cellHeight, cellSize, Vertices, Indices, verticesOffset, indicesOffset);
 
 
                     verticesOffset += 4;
-                    indiciesOffset += 6;
+                    indicesOffset += 6;
                 }
             }
 
@@ -524,7 +524,7 @@ namespace StupidSpaceThing
             int vertexOffset, indexOffset;
             public Cell[] Neighbors;
 
-            public int ManhattenDistance(Cell other)
+            public int ManhattanDistance(Cell other)
             {
                 return Math.Abs(this.X - other.X) + Math.Abs(this.Z - other.Z);
             }
