@@ -8,7 +8,7 @@ namespace StupidSpaceThing
         /// <summary>
         /// Counts queued items plus the one currently growing.
         /// </summary>
-        public int Queued { get { int num = productionQueue.Count; if (production != null) { num++; } return num; } }
+        public int Queued { get { int count = productionQueue.Count; if (production != null) { count++; } return count; } }
         private FactionEntity production;
         private double productionStart;
         private Queue<FactionEntity> productionQueue = new Queue<FactionEntity>();
