@@ -171,9 +171,9 @@ namespace StupidSpaceThing
             int start = 0;
             foreach (Bullet bullet in bullets)
             {
-                Vector4 vector4 = bullet.Color.ToVector4();
-                vector4.W = bullet.Intensity;
-                Color color = new Color(vector4);
+                Vector4 rgba = bullet.Color.ToVector4();
+                rgba.W = bullet.Intensity;
+                Color color = new Color(rgba);
                 vertices[start].Position = bullet.Position + 0.5f * bullet.Direction;
                 vertices[start + 1].Position = bullet.Position - 0.5f * bullet.Direction;
                 vertices[start + 2].Position = bullet.Position;
