@@ -45,7 +45,7 @@ namespace StupidSpaceThing
                 return new Vector3(direction.X, 0, direction.Y);
             }
 
-            float speed = 1;
+            float speed = Bullet.Speed;
             Vector2 targetPosition = target.Position2D;
             Vector2 ownerPosition = owner.Position2D;
             Vector2 D = targetPosition - ownerPosition;
