@@ -389,17 +389,17 @@ namespace StupidSpaceThing
             force *= 80;
             player.ApplyForce(force, true);
 
-            Vector3 temp = Vector3.Zero;
+            Vector3 fireDirection = Vector3.Zero;
             // Subtracting Right and Left (rather than adding) applies the same X mirror as the
             // movement code, so arrow keys fire the way they look on screen.
-            if(keyState.IsKeyDown(Keys.Right)) temp -= Vector3.Right;
-            if(keyState.IsKeyDown(Keys.Left)) temp -= Vector3.Left;
-            if(keyState.IsKeyDown(Keys.Up)) temp += Vector3.Backward;
-            if(keyState.IsKeyDown(Keys.Down)) temp += Vector3.Forward;
+            if(keyState.IsKeyDown(Keys.Right)) fireDirection -= Vector3.Right;
+            if(keyState.IsKeyDown(Keys.Left)) fireDirection -= Vector3.Left;
+            if(keyState.IsKeyDown(Keys.Up)) fireDirection += Vector3.Backward;
+            if(keyState.IsKeyDown(Keys.Down)) fireDirection += Vector3.Forward;
             
-            if(temp != Vector3.Zero)
+            if(fireDirection != Vector3.Zero)
             {
-                Bullets.Fire(Color.White, player, temp, 0f, gameTime);
+                Bullets.Fire(Color.White, player, fireDirection, 0f, gameTime);
             }
 
             // The simulator is stepped in seconds. ElapsedGameTime.Milliseconds is only the
