@@ -51,10 +51,10 @@ namespace StupidSpaceThing
                 map.BottomRight - new Vector3(SideBorder, -Height, BottomBorder), Vector3.Up, TopLeft);
 
             Vertices[1] = new VertexPositionNormalTexture(
-                map.BottomLeft - new Vector3(-80, -Height, BottomBorder), Vector3.Up, TopRight);
+                map.BottomLeft - new Vector3(-SideBorder, -Height, BottomBorder), Vector3.Up, TopRight);
 
             Vertices[2] = new VertexPositionNormalTexture(
-                map.TopLeft - new Vector3(-80, -Height, -TopBorder), Vector3.Up, BottomRight);
+                map.TopLeft - new Vector3(-SideBorder, -Height, -TopBorder), Vector3.Up, BottomRight);
 
             Vertices[3] = new VertexPositionNormalTexture(
                 map.TopRight - new Vector3(SideBorder, -Height, -TopBorder), Vector3.Up, BottomLeft);
