@@ -45,7 +45,7 @@ namespace StupidSpaceThing
                 return new Vector3(direction.X, 0, direction.Y);
             }
 
-            float speed = 1;
+            float speed = Bullet.Speed;
             Vector2 targetPosition = target.Position2D;
             Vector2 ownerPosition = owner.Position2D;
             Vector2 D = targetPosition - ownerPosition;
@@ -171,9 +171,9 @@ namespace StupidSpaceThing
             int start = 0;
             foreach (Bullet bullet in bullets)
             {
-                Vector4 vector4 = bullet.Color.ToVector4();
-                vector4.W = bullet.Intensity;
-                Color color = new Color(vector4);
+                Vector4 rgba = bullet.Color.ToVector4();
+                rgba.W = bullet.Intensity;
+                Color color = new Color(rgba);
                 vertices[start].Position = bullet.Position + 0.5f * bullet.Direction;
                 vertices[start + 1].Position = bullet.Position - 0.5f * bullet.Direction;
                 vertices[start + 2].Position = bullet.Position;

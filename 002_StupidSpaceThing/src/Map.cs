@@ -57,7 +57,7 @@ namespace StupidSpaceThing
             this.Width = width;
             this.Height = height;
             this.CellSize = cellSize;
-            this.HalfCellSize = (float)cellSize / 2f;
+            this.HalfCellSize = cellSize / 2f;
 
             // The X axis runs from high values on the left to 0 on the right, so "Left" corners
             // sit at Width*CellSize.
@@ -76,14 +76,10 @@ namespace StupidSpaceThing
             Indices = new int[(Width * Height) * 6];
             PrimitiveCount = Indices.Length / 3;
 
-            Random random = new Random();
-
-            int indiciesOffset = 0;
+            int indicesOffset = 0;
             int verticesOffset = 0;
 
             #region createCollisionLines
-            Vector3[] temp = new Vector3[8];
-
             float thickness = 4f;
             // A negative cushion puts the south and west walls 2 units outside the field, and
             // Math.Abs mirrors that for the north and east, so every wall's inner face lies at the
@@ -131,11 +127,11 @@ namespace StupidSpaceThing
                 for (int x = 0; x < Width; x++)
                 {
                     float cellHeight = MidHeight;
-                    cells[x, z] = new Cell(x, z, cellHeight, cellSize, Vertices, Indices, verticesOffset, indiciesOffset);
+                    cells[x, z] = new Cell(x, z, cellHeight, cellSize, Vertices, Indices, verticesOffset, indicesOffset);
 
 
                     verticesOffset += 4;
-                    indiciesOffset += 6;
+                    indicesOffset += 6;
                 }
             }
 
@@ -214,10 +210,10 @@ namespace StupidSpaceThing
                         // Converts the blast point to fractional cell coordinates measured from
                         // cell centres, so a hit at the centre of cell 3 with CellSize 10 (x = 35)
                         // gives startX 3.0.
-                        float startX = (float)(bomb.Position2D.X - HalfCellSize) / (float)CellSize;
-                        float startZ = (float)(bomb.Position2D.Y - HalfCellSize) / (float)CellSize;
-                        int iX = (int)Math.Floor((double)startX);
-                        int iZ = (int)Math.Floor((double)startZ);
+                        float startX = (bomb.Position2D.X - HalfCellSize) / CellSize;
+                        float startZ = (bomb.Position2D.Y - HalfCellSize) / CellSize;
+                        int iX = (int)Math.Floor(startX);
+                        int iZ = (int)Math.Floor(startZ);
 
                         // Radius of the affected square in cells: force 40 gives 8, and anything
                         // under 20 is raised to the minimum of 4.
@@ -240,20 +236,19 @@ namespace StupidSpaceThing
                                 float pow = (float)Math.Pow(Math.Abs(x - startX) + Math.Abs(z - startZ), 2f);
                                 if (pow < 1) pow = 1;
 
-                                // Despite the name this is the target height; with force 40 at
-                                // distance 2, pow is 4 and the target is 2.9 - 10 = -7.1 before
-                                // the limit clamp.
-                                float distance = -bomb.Force / pow + MidHeight;
+                                // With force 40 at distance 2, pow is 4 and the target height is
+                                // 2.9 - 10 = -7.1 before the limit clamp.
+                                float targetHeight = -bomb.Force / pow + MidHeight;
                                 // Only deepens a cell, so an overlapping weaker blast never raises
                                 // a crater that is already deeper.
-                                if (distance < cells[x, z].Direction)
+                                if (targetHeight < cells[x, z].TargetHeight)
                                 {
-                                    cells[x, z].Direction = distance;
+                                    cells[x, z].TargetHeight = targetHeight;
                                     // The floor only applies when this blast lowered the target,
                                     // and it can never push a crater below the bomb's limit.
-                                    if (cells[x, z].Direction < bomb.Limit)
+                                    if (cells[x, z].TargetHeight < bomb.Limit)
                                     {
-                                        cells[x, z].Direction = bomb.Limit;
+                                        cells[x, z].TargetHeight = bomb.Limit;
                                     }
                                 }
                             }
@@ -295,8 +290,8 @@ namespace StupidSpaceThing
             float cellX = Position.X / CellSize;
             float cellZ = Position.Z / CellSize;
 
-            int cellIX = (int)Math.Floor((double)cellX);
-            int cellIZ = (int)Math.Floor((double)cellZ);
+            int cellIX = (int)Math.Floor(cellX);
+            int cellIZ = (int)Math.Floor(cellZ);
 
             if (cellIX < 0) cellIX = 0;
             if (cellIZ < 0) cellIZ = 0;
@@ -443,7 +438,7 @@ namespace StupidSpaceThing
                 swap = y0; y0 = y1; y1 = swap;
             }
             int delta_x = ((x1 - x0) * step);
-            int delta_y = (int)(Math.Abs(y1 - y0) * step);
+            int delta_y = (Math.Abs(y1 - y0) * step);
 
             // Standard Bresenham error term starting at half the major delta.
             int error = -delta_x / 2;
@@ -529,7 +524,7 @@ namespace StupidSpaceThing
             int vertexOffset, indexOffset;
             public Cell[] Neighbors;
 
-            public int ManhattenDistance(Cell other)
+            public int ManhattanDistance(Cell other)
             {
                 return Math.Abs(this.X - other.X) + Math.Abs(this.Z - other.Z);
             }
@@ -565,33 +560,33 @@ namespace StupidSpaceThing
 
             Vector3[] tempVertices = new Vector3[8];
             bool inited = false;
-            public float Direction = Map.MidHeight;
+            public float TargetHeight = Map.MidHeight;
             public int AStarValue = -1;
             public void Flow()
             {
                 // Target height creeps back up by 0.15 per call to MidHeight, and the actual
                 // height chases the target by the same step, so a crater levels out over many Flow
                 // calls.
-                Direction += movement;
-                if (Direction > Map.MidHeight)
+                TargetHeight += movement;
+                if (TargetHeight > Map.MidHeight)
                 {
-                    Direction = Map.MidHeight;
+                    TargetHeight = Map.MidHeight;
                 }
 
-                if(Height < Direction)
+                if(Height < TargetHeight)
                 {
                     Height += movement;
-                    if (Height > Direction)
+                    if (Height > TargetHeight)
                     {
-                        Height = Direction;
+                        Height = TargetHeight;
                     }
                 }
                 else
                 {
                     Height -= movement;
-                    if (Height < Direction)
+                    if (Height < TargetHeight)
                     {
-                        Height = Direction;
+                        Height = TargetHeight;
                     }
                 }
 
