@@ -85,7 +85,7 @@ namespace StupidSpaceThing.Tests
                 RacerGame.Player craft = Craft(1);
                 lowest = Math.Min(lowest, craft.Entity.Life);
                 // Only a mine's blast digs below ground level.
-                crater |= Cells(Racer.CurMap).Concat(Cells(Racer.NextMap)).Any(c => c.Direction < -1);
+                crater |= Cells(Racer.CurMap).Concat(Cells(Racer.NextMap)).Any(c => c.TargetHeight < -1);
                 if (crater && lowest < 90)
                     return null;
                 RacerGame.Mine mine = Faction.Factions.Where(f => f != craft.Faction).SelectMany(f => f.FactionEntities).OfType<RacerGame.Mine>()
@@ -118,7 +118,7 @@ namespace StupidSpaceThing.Tests
             Play.Run(Multi + "800 LeftStick=0,-1\nX LeftStick=0,-1\n25 LeftStick=-1,-1\n300 LeftStick=0,-0.9\n");
             Assert.Equal(FactionColor.Blue, Craft(1).Faction.FactionColor);
             Assert.Equal(100f, Craft(1).Entity.Life);
-            Assert.DoesNotContain(Cells(Racer.CurMap), c => c.Direction < -1);
+            Assert.DoesNotContain(Cells(Racer.CurMap), c => c.TargetHeight < -1);
         }
 
         [Fact]

@@ -225,13 +225,13 @@ namespace RacerGame {
                     // 2.9 - 5 = -2.1, then clamped up to Limit.
                     float s = (float)Math.Pow(Math.Abs(ix - fx) + Math.Abs(iy - fy), 2);
                     if (s < 1) s = 1;
-                    float target = (-payload.Force / s) + Map.MidHeight;
+                    float targetHeight = (-payload.Force / s) + Map.MidHeight;
                     // A blast only ever lowers a cell's target, so overlapping blasts keep the
                     // deepest value and never raise terrain.
-                    if (target < cells[ix, iy].Direction) {
-                      cells[ix, iy].Direction = target;
-                      if (cells[ix, iy].Direction < payload.Limit) {
-                        cells[ix, iy].Direction = payload.Limit;
+                    if (targetHeight < cells[ix, iy].TargetHeight) {
+                      cells[ix, iy].TargetHeight = targetHeight;
+                      if (cells[ix, iy].TargetHeight < payload.Limit) {
+                        cells[ix, iy].TargetHeight = payload.Limit;
                       }
                     }
                   }
@@ -362,7 +362,7 @@ namespace RacerGame {
       int[] indices;
       int vertexOffset, indexOffset;
       bool inited;
-      public float Direction = Map.MidHeight;
+      public float TargetHeight = Map.MidHeight;
       public Cell[] Neighbors;
 
       public int ManhattanDistance(Cell other) {
@@ -399,14 +399,14 @@ namespace RacerGame {
       /// target by at most 0.15, so a crater fills back in gradually.
       /// </summary>
       public void Flow() {
-        Direction += movement;
-        if (Direction > Map.MidHeight) Direction = Map.MidHeight;
-        if (Height < Direction) {
+        TargetHeight += movement;
+        if (TargetHeight > Map.MidHeight) TargetHeight = Map.MidHeight;
+        if (Height < TargetHeight) {
           Height += movement;
-          if (Height > Direction) Height = Direction;
+          if (Height > TargetHeight) Height = TargetHeight;
         } else {
           Height -= movement;
-          if (Height < Direction) Height = Direction;
+          if (Height < TargetHeight) Height = TargetHeight;
         }
         updateHeight();
       }

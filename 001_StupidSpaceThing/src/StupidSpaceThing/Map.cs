@@ -319,7 +319,7 @@ namespace StupidSpaceThing
 
 			while (thread == Thread.CurrentThread)
 			{
-				// Holds the map's lock, which Flow takes to write Direction and Draw takes to read
+				// Holds the map's lock, which Flow takes to write TargetHeight and Draw takes to read
 				// Vertices, for one pass over the cells.
 				lock (this)
 					foreach (Cell cell in cells)
@@ -350,7 +350,7 @@ namespace StupidSpaceThing
                     {
                         // A red value of 0..255 maps to a target depth of 0..-5.1. Cell.Flow then
                         // clamps this into the range [MinHeight, MidHeight].
-                        cells[x, z].Direction = -((float)bombMap[i].R / 50);
+                        cells[x, z].TargetHeight = -((float)bombMap[i].R / 50);
 
                         i++;
                     }
@@ -605,7 +605,7 @@ namespace StupidSpaceThing
 			private static Vector2 textureLowerLeft = new Vector2(1, 0);
 			private static Vector2 textureLowerRight = new Vector2(0, 0);
 
-			public float Direction;
+			public float TargetHeight;
 
 			public Cell[] Neighbors;
 			public int ManhattenDistance(Cell other)
@@ -644,25 +644,25 @@ namespace StupidSpaceThing
 				// Each tick the target rises by 0.1 toward MidHeight, so bomb craters refill
 				// unless bombMap keeps lowering them. Height then moves at most 0.1 per tick
 				// toward the target, without overshooting.
-				Direction += movement;
+				TargetHeight += movement;
 
-				if (Direction > MidHeight)
-					Direction = MidHeight;
+				if (TargetHeight > MidHeight)
+					TargetHeight = MidHeight;
 
-				if (Direction < MinHeight)
-					Direction = MinHeight;
+				if (TargetHeight < MinHeight)
+					TargetHeight = MinHeight;
 
-				if (Height < Direction)
+				if (Height < TargetHeight)
 				{
 					Height += movement;
-					if (Height > Direction)
-						Height = Direction;
+					if (Height > TargetHeight)
+						Height = TargetHeight;
 				}
 				else
 				{
 					Height -= movement;
-					if (Height < Direction)
-						Height = Direction;
+					if (Height < TargetHeight)
+						Height = TargetHeight;
 				}
 
 				updateHeight();
