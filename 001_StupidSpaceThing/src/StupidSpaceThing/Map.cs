@@ -608,7 +608,7 @@ namespace StupidSpaceThing
 			public float TargetHeight;
 
 			public Cell[] Neighbors;
-			public int ManhattenDistance(Cell other)
+			public int ManhattanDistance(Cell other)
 			{
 				return Math.Abs(X - other.X) + Math.Abs(Z - other.Z);
 			}
