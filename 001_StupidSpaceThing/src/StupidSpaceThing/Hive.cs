@@ -67,12 +67,12 @@ namespace StupidSpaceThing
         {
             if (production != null)
             {
-                // Over is the time left in milliseconds; for a ProductionTime of 4000 started at
-                // 1000, at 3000 Over is 2000 and the scale lerps to 0.5.
-                float Over = (float)(productionStart + production.ProductionTime - gameTime.TotalRealGameTime.TotalMilliseconds);
+                // remaining is the time left in milliseconds; for a ProductionTime of 4000 started at
+                // 1000, at 3000 remaining is 2000 and the scale lerps to 0.5.
+                float remaining = (float)(productionStart + production.ProductionTime - gameTime.TotalRealGameTime.TotalMilliseconds);
                 // An entity killed during production ends its slot at once, without a refund or a
                 // path.
-                if (Over <= 0 || production.Entity.Dead)
+                if (remaining <= 0 || production.Entity.Dead)
                 {
                     if (!production.Entity.Dead)
                     {
@@ -83,16 +83,16 @@ namespace StupidSpaceThing
                             // by faction, Green to the left and Red to the right.
                             List<Vector3> list = new List<Vector3>();
                             list.Add(production.Position + new Vector3(0, 0, -7));
-                            list.Add(new Vector3(production.Position.X, 5.6f, production.Position.Z - 7));
+                            list.Add(new Vector3(production.Position.X, Map.MaxHeight, production.Position.Z - 7));
                             if (Faction == Faction.Green)
                             {
-                                list.Add(new Vector3(production.Position.X - 7, 5.6f, production.Position.Z - 7));
-                                list.Add(new Vector3(production.Position.X - 7, 5.6f, production.Position.Z + 15));
+                                list.Add(new Vector3(production.Position.X - 7, Map.MaxHeight, production.Position.Z - 7));
+                                list.Add(new Vector3(production.Position.X - 7, Map.MaxHeight, production.Position.Z + 15));
                             }
                             else if (Faction == Faction.Red)
                             {
-                                list.Add(new Vector3(production.Position.X + 17, 5.6f, production.Position.Z - 7));
-                                list.Add(new Vector3(production.Position.X + 17, 5.6f, production.Position.Z + 15));
+                                list.Add(new Vector3(production.Position.X + 17, Map.MaxHeight, production.Position.Z - 7));
+                                list.Add(new Vector3(production.Position.X + 17, Map.MaxHeight, production.Position.Z + 15));
                             }
                             PathMover.Add(production, list.ToArray());
                         }
@@ -101,7 +101,7 @@ namespace StupidSpaceThing
                     production = null;
                 }
                 else
-                    production.Entity.ScaleFactor = MathHelper.Lerp(1, 0, Over / production.ProductionTime);
+                    production.Entity.ScaleFactor = MathHelper.Lerp(1, 0, remaining / production.ProductionTime);
             }
 
             if (productionQueue.Count > 0 && production == null)
