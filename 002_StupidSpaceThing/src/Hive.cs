@@ -69,14 +69,14 @@ namespace StupidSpaceThing
                         {
                             List<Vector3> path = new List<Vector3>();
                             path.Add(production.Position + new Vector3(0, 0, -7));
-                            path.Add(new Vector3(production.Position.X, 5.6f, production.Position.Z - 7));
+                            path.Add(new Vector3(production.Position.X, Map.MaxHeight, production.Position.Z - 7));
                             if (Faction == Faction.Green)
                             {
-                                path.Add(new Vector3(production.Position.X - 7, 5.6f, production.Position.Z - 7));
+                                path.Add(new Vector3(production.Position.X - 7, Map.MaxHeight, production.Position.Z - 7));
                             }
                             else if (Faction == Faction.Yellow)
                             {
-                                path.Add(new Vector3(production.Position.X + 17, 5.6f, production.Position.Z - 7));
+                                path.Add(new Vector3(production.Position.X + 17, Map.MaxHeight, production.Position.Z - 7));
                             }
                             PathMover.Add(production, path.ToArray());
                         }
