@@ -171,9 +171,9 @@ namespace StupidSpaceThing
             int start = 0;
             foreach (Bullet bullet in bullets)
             {
-                Vector4 rgba = bullet.Color.ToVector4();
-                rgba.W = bullet.Intensity;
-                Color color = new Color(rgba);
+                Vector4 colorVector = bullet.Color.ToVector4();
+                colorVector.W = bullet.Intensity;
+                Color color = new Color(colorVector);
                 vertices[start].Position = bullet.Position + 0.5f * bullet.Direction;
                 vertices[start + 1].Position = bullet.Position - 0.5f * bullet.Direction;
                 vertices[start + 2].Position = bullet.Position;
