@@ -109,8 +109,7 @@ namespace RacerGame {
       // 6*(z*Width + x).
       for (int z = 0; z < Height; z++) {
         for (int x = 0; x < Width; x++) {
-          float cellHeight = Map.MidHeight;
-          cells[x, z] = new Cell(x, z, cellHeight, cellSize, Vertices, Indices, vertexOffset, indexOffset);
+          cells[x, z] = new Cell(x, z, Map.MidHeight, cellSize, Vertices, Indices, vertexOffset, indexOffset);
           vertexOffset += 4;
           indexOffset += 6;
         }
