@@ -126,8 +126,7 @@ namespace StupidSpaceThing
             {
                 for (int x = 0; x < Width; x++)
                 {
-                    float cellHeight = MidHeight;
-                    cells[x, z] = new Cell(x, z, cellHeight, cellSize, Vertices, Indices, verticesOffset, indicesOffset);
+                    cells[x, z] = new Cell(x, z, MidHeight, cellSize, Vertices, Indices, verticesOffset, indicesOffset);
 
 
                     verticesOffset += 4;
