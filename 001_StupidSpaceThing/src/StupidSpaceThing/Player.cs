@@ -128,13 +128,6 @@ namespace StupidSpaceThing
                 changeFaction = null;
             }
 
-            // Goes from green at 100 life to red at 0, e.g. 75 life gives red 63, green 191.
-            // Computed but not used further here.
-            Color damageTint = new Color(
-                (byte)MathHelper.Lerp(0, 255, 1f - this.Entity.Life / 100),
-                (byte)MathHelper.Lerp(0, 255, this.Entity.Life / 100),
-                0);
-
             base.Update(gameTime);
         }
 
