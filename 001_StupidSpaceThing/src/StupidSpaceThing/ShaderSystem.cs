@@ -79,7 +79,7 @@ namespace StupidSpaceThing
             BottomLightDirectionParameter = effect.Parameters["BottomLightDirection"];
             TextureParameter = effect.Parameters["Texture"];
             // These starting values are the same as the Game preset. Fog goes from 100 to 140
-            // units, inside the camera's 250 far plane.
+            // units, inside the camera's 180 far plane.
             ColorParameter.SetValue(Color.Gray.ToVector4());
             EdgeColorParameter.SetValue(new Vector4(0.3f, 0.2f, 0.3f, 1.0f));
             TopLightColorParameter.SetValue(Color.LightGray.ToVector4());
